@@ -1,0 +1,13 @@
+using System;
+using ExtGameObject = com.spacepuppy.ExtGameObject;
+using UniRx;
+using UnityEngine;
+using Vexe.Runtime.Extensions;
+
+public class AutoFarmInfo : PickerInfo
+{
+    public override Type InstantiationType
+    {
+        get { return typeof(AutoFarmCC); }
+    }
+}

@@ -1,0 +1,97 @@
+using BundleCycleAStarPlusPlus.GoblinAI;
+using System.Linq;
+using UniRx;
+using UnityEngine;
+using Zenject;
+
+using Actions;
+
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+public partial class BehavioursIdle
+{
+	[Inject] private TileManager tileManager;
+	[Inject] private DiContainer diContainer;
+	[Inject] private ReactiveCollection<ActorCC> actors;
+	[Inject] private ReactiveCollection<ClaimCC> claimControllers;
+	[Inject] private ReactiveCollection<RecruitingCC> recruitingFlags;
+	[Inject] private Wander.Pool wanderPool;
+	[Inject] private Idle.Pool idlePool;
+	[Inject] private Task.Pool taskPool;
+
+	public Task Idle(ActorCC actor)
+	{
+		return taskPool.Spawn().Init(new AbstractAction[1] { idlePool.Spawn() });
+	}
+
+	public Task Wander(ActorCC actor)
+	{
+		// Order sets priority: the first helper that returns a task wins, so a recruiting flag
+		// beats going home, and random wandering is the last resort.
+		return WanderToRecruitingFlag(actor) ?? WanderBackHome(actor) ?? WanderLeaveOccupiedTerritory(actor) ?? WanderToHerd(actor) ?? WanderRandomly(actor);
+	}
+
+	private Task WanderBackHome(ActorCC actor)
+	{
+		Tile tile = tileManager.Get(actor);
+		// Applies only to actors with a home standing on a tile they cannot access; it sends them
+		// to a random claim of their own faction whose colour is active for them.
+		if (actor.faction.hasHome() && !actor.CanAccess(tile))
+		{
+			ClaimCC randomOrDefault = claimControllers.NotNull().Where((ClaimCC cc) => cc.Meta().faction == actor.faction && actor.colorRestriction.ColorIsActive(cc.color)).RandomOrDefault();
+			if (randomOrDefault != null)
+			{
+				Vector3 colonyCenter = tileManager.Get(randomOrDefault.gameObject);
+				return taskPool.Spawn().Init(new AbstractAction[1] { wanderPool.Spawn().Init(colonyCenter) });
+			}
+		}
+		return null;
+	}
+
+	private Task WanderLeaveOccupiedTerritory(ActorCC actor)
+	{
+		Tile tile = tileManager.Get(actor);
+		// The homeless counterpart: an actor without a home on faction-owned land is sent to an
+		// unowned walkable tile nearby.
+		if (!actor.faction.hasHome() && tile.faction != null)
+		{
+			Tile tile2 = tileManager.RandomTileAroundWhere(actor.gameObject, (Tile tl) => tl.faction == null && Tile.IsWalkable(tl), 10, 100);
+			if (tile2 != null)
+			{
+				return taskPool.Spawn().Init(new AbstractAction[1] { wanderPool.Spawn().Init(tile2) });
+			}
+		}
+		return null;
+	}
+
+	private Task WanderToRecruitingFlag(ActorCC actor)
+	{
+		// The first flag listing this actor wins; a flag that is destroyed or has no reachable
+		// tile nearby is skipped, not treated as failure.
+		foreach (RecruitingCC item in from f in recruitingFlags
+			where f.ValidActorsToRecruit.Contains(actor)
+			select f)
+		{
+			if (item == null || item.gameObject == null)
+			{
+				continue;
+			}
+			Tile randomTileAroundWhere = tileManager.RandomTileAroundWhere(item.gameObject, Tile.IsOnNavMesh, 5, 100);
+			if (randomTileAroundWhere == null)
+			{
+				continue;
+			}
+			return taskPool.Spawn().Init(new AbstractAction[1] { wanderPool.Spawn().Init(randomTileAroundWhere) });
+		}
+		return null;
+	}
+
+	private Task WanderRandomly(ActorCC actor)
+	{
+		Tile tile = tileManager.RandomTileAroundWhere(actor.gameObject, Tile.IsOnNavMesh, 5, 100);
+		if (tile != null)
+		{
+			return taskPool.Spawn().Init(new AbstractAction[1] { wanderPool.Spawn().Init(tile) });
+		}
+		return null;
+	}
+}

@@ -1,0 +1,107 @@
+using BundleCycleAStarPlusPlus.GoblinAI;
+using System.Linq;
+using UniRx;
+using UnityEngine;
+using Zenject;
+
+using Actions;
+
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+public class BehavioursLogistics
+{
+	[Inject] private TileManager tileManager;
+	[Inject] private ZoneManager zoneManager;
+	[Inject] private ObjectTypeRepo objectTypeRepo;
+	[Inject] private TagRepo tagRepo;
+	[Inject] private DiContainer diContainer;
+	[Inject] private ReactiveCollection<ConveyorBeltCC> conveyorBeltCCs;
+	[Inject] private ReactiveCollection<StockpileZoneCC> stockpileZones;
+	[Inject] private ReactiveCollection<LoadingJobCC> loadingJobs;
+	[Inject] private LogisticsSystem logisticsSystem;
+	[Inject] private LogisticsJobManager logisticsJobManager;
+	[Inject] private Mine.Pool minePool;
+	[Inject] private Goto.Pool gotoPool;
+	[Inject] private Pickup.Pool pickupPool;
+	[Inject] private Drop.Pool dropPool;
+	[Inject] private Load.Pool loadPool;
+	[Inject] private Unload.Pool unloadPool;
+	[Inject] private Task.Pool taskPool;
+
+	public Task Clean(ActorCC actor)
+	{
+		return null;
+	}
+
+	internal bool NotOnConveyorBelt(GameObject arg)
+	{
+		return tileManager.Get(arg).stuffOnTile.None(ExtGameObject.HasComponent<ConveyorBeltCC>);
+	}
+
+	public Task LogisticsSystem(ActorCC actor)
+	{
+		// Only segments that start or end at a stockpile are taken, and the actor must be able to
+		// reach both the item and the target tile.
+		LogisticsJobSegment logisticsJobSegment = (from s in logisticsJobManager.RequestAvailableSegment()
+			where s.to is StockpileZoneCC || s.@from is StockpileZoneCC
+			where actor.CanAccess(s.job.item) && actor.CanAccess(s.targettile)
+			select s).FirstOrDefault();
+		if (logisticsJobSegment != null)
+		{
+			// The segment is reserved before the task is built so that no other actor is handed
+			// the same segment.
+			logisticsJobSegment.job.Free(logisticsJobSegment.job.item, logisticsJobSegment.targettile);
+			logisticsJobSegment.reserved = true;
+			// The steps must stay in this order: walk to the item, pick it up, walk to the target,
+			// then drop it there.
+			return taskPool.Spawn().Init(gotoPool.Spawn().Init(logisticsJobSegment.job.item), pickupPool.Spawn().Init(logisticsJobSegment.job.item), gotoPool.Spawn().Init(logisticsJobSegment.targettile), dropPool.Spawn().Init(logisticsJobSegment.targettile, logisticsJobSegment.job.item));
+		}
+		return null;
+	}
+
+	public bool CanBeLoadedOn(ConveyorBeltCC b)
+	{
+		if (b.previousBelt == null)
+		{
+			return b.objectOnBelt == null;
+		}
+		return false;
+	}
+
+	public Task Unload(ActorCC actor)
+	{
+		ShipCC instance = ShipCC.instance;
+		if (instance == null)
+		{
+			return null;
+		}
+		CargoHold cargoHold = instance.cargoHold;
+		if (cargoHold != null)
+		{
+			// Only the first item marked for unload is acted on, because the loop returns as soon
+			// as a tile is found.
+			foreach (ItemStorage item in cargoHold.ItemsMarkedForUnload())
+			{
+				bool tileValid(Tile t)
+				{
+					if (actor.CanAccess(t))
+					{
+						return Tile.IsWalkable(t);
+					}
+					return false;
+				}
+				// Prefers a walkable tile within 30 of the ship that the actor can access. Failing
+				// that, any walkable tile is used, even one outside the actor's access.
+				Tile tile = tileManager.NearestTileWhere(instance.gameObject, tileValid, 30);
+				if (tile == null)
+				{
+					tile = tileManager.NearestTileWhere(instance.gameObject, Tile.IsWalkable, 30);
+				}
+				if (!(tile == null))
+				{
+					return taskPool.Spawn().Init(gotoPool.Spawn().Init(tile, true, 1f, false), unloadPool.Spawn().Init(instance, objectTypeRepo.Get(item.type)));
+				}
+			}
+		}
+		return null;
+	}
+}

@@ -1,0 +1,21 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Zenject;
+
+public static class ExtInjection {
+	/// <summary>
+	/// This must be assigned before either extension is called. Both use whichever container was
+	/// set last.
+	/// </summary>
+	public static DiContainer activeContainer;
+
+	[MethodImpl(MethodImplOptions.AggressiveInlining)]
+	public static T AddComponentInject<T>(this GameObject go) where T : Component {
+		return activeContainer.InstantiateComponent<T>(go);
+	}
+
+	[MethodImpl(MethodImplOptions.AggressiveInlining)]
+	public static void Inject(this object go) {
+		activeContainer.Inject(go);
+	}
+}

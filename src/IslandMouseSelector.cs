@@ -1,0 +1,74 @@
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Zenject;
+
+public class IslandMouseSelector : MonoBehaviour
+{
+    public string MainSceneName = "Scenes/MainScene/MainScene";
+    public Light spotlight;
+    public bool mouseover;
+    public bool clicked;
+    public Island island;
+
+    [Inject] GlobalInfo globalInfo;
+
+    void Update()
+    {
+        // Clicks on UI must not pick islands behind the panel.
+        if (EventSystem.current.IsPointerOverGameObject()) return;
+        
+        if (Camera.current != null)
+        {
+            Ray ray = Camera.current.ScreenPointToRay(Input.mousePosition);
+            bool selectedThis = Physics.RaycastAll(ray, 1000f).Any(hit => hit.collider.gameObject == gameObject);
+
+            // Panel updates fire only on hover enter and exit, not every frame.
+            if (selectedThis && !mouseover)
+            {
+                FindObjectOfType<WorldMapInfoPanel>().SetIsland(island);
+            }
+
+            if (!selectedThis && mouseover)
+            {
+                FindObjectOfType<WorldMapInfoPanel>().SetIsland(null);
+            }
+
+            mouseover = selectedThis;
+            spotlight.enabled = mouseover;
+
+            // clicked is never reset, so one island loads at most once per scene.
+            if (mouseover && Input.GetMouseButton(0) && !clicked)
+            {
+                ProcessClick();
+            }
+        }
+    }
+
+    private void ProcessClick()
+    {
+        clicked = true;
+        Debug.Log("ProcessClick()");
+
+        globalInfo.MapToLoad = island.CreateMap();
+
+        StartCoroutine("FadeOut");
+    }
+
+    IEnumerator FadeOut()
+    {
+        var campa = FindObjectOfType<CanvasGroup>();
+        // Roughly 20 frames of fade; alpha is then forced to 1 because float steps may stop short.
+        for(float f = 0f;f<1f;f+=0.05f)
+        {
+            campa.alpha = f;
+            yield return null;
+        }
+        campa.alpha = 1f;
+        yield return null;
+        
+        SceneManager.LoadSceneAsync(MainSceneName, LoadSceneMode.Single);
+    }
+}

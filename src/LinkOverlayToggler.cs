@@ -1,0 +1,28 @@
+using UnityEngine;
+using Zenject;
+
+/// <summary>
+/// Tracks whether the link arrows are shown and asks for them to be redrawn when toggled.
+/// </summary>
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, 1)]
+public class LinkOverlayToggler : MonoBehaviour {
+    public bool Active = false;
+
+    [Inject] Signal.ArrowUpdateRequest arrowUpdateRequest;
+
+    void Awake() {
+        UpdateButton();
+    }
+
+    public void Toggle() {
+        Active = !Active;
+        arrowUpdateRequest.Fire();
+        UpdateButton();
+    }
+
+    private void UpdateButton() {
+        var btn = GetComponent<WelmeraButton>();
+        btn?.SetButtonHighlighted(Active);
+    }
+
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using System;
+using System.Linq;
+using Zenject;
+
+[Bind(Bind.From.New, Bind.As.Single, false, null, null, 2)]
+public class ObjectTypeWikiExporter
+{
+    [Inject] PathLibrary pathLibrary;
+
+    [Inject] ObjectTypeRepo typeRepo;
+
+    [Inject] ObjectTypeTextInfo textInfo;
+
+    [Inject] RecipieUtil recipieUtil;
+
+    [Inject] void Init()
+    {
+    }
+
+    /// <summary>
+    /// Doubled braces escape to literal braces, giving {{Ii|name|text=localized}}.
+    /// </summary>
+    string ToRef(ObjectType ot) =>
+        $"{{{{Ii|{ot.name}|text={ot.localizedName}}}}}";
+
+    /// <summary>
+    /// Shares the single text info instance, so setting its type here changes what it reports to
+    /// every other user of it.
+    /// </summary>
+    string ToWikiString(ObjectType ot)
+    {
+        textInfo.type = ot;
+        string ret = $"{{{{Infobox tool|title = {ot.localizedName}|image = {ot.name}.jpg|type = {ot.Category()}|description = {ot.localizedDesc}}}}}\n";
+        ret += $"{ot.localizedDesc}\n";
+        ret += $"Used to produce: {textInfo.usedToProduce().Select(ToRef).Cat()}\n";
+        ret += $"Produced in this workshop: {textInfo.producedInThisWorkshop().Select(ToRef).Cat()}\n";
+        ret += $"Can be produced here: {textInfo.producedHere().Select(ToRef).Cat()}\n";
+        ret += $"Constructed from: {textInfo.constructedFrom().Select(ToRef).Cat()}\n";
+        ret += $"Used to construct: {textInfo.usedToConstruct().Select(ToRef).Cat()}\n";
+        ret += $"Produced from: {textInfo.producedFrom().Select(ToRef).Cat()}\n";
+        // Trailing blank lines separate entries when several are joined.
+        return ret + "\n\n\n";
+    }
+}

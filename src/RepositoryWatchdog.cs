@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A plain component with no behaviour, bound as a single instance on its own game object.
+/// </summary>
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, 1)]
+public class RepositoryWatchdog : MonoBehaviour
+{
+}

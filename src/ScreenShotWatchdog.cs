@@ -1,0 +1,32 @@
+using UnityEngine;
+using Zenject;
+
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single)]
+public class ScreenShotWatchdog : MonoBehaviour
+{
+    [Inject] PlayerSettings settings;
+    [Inject] PathLibrary pathLibrary;
+
+    void Update()
+    {
+        if (Input.GetButtonDown("Screenshot"))
+        {
+            MakeScreenshot();
+        }
+    }
+
+    void MakeScreenshot()
+    {
+        string scPath = pathLibrary.GetScreenshotName();
+
+        Debug.Log("Screenshot written to " + scPath);
+
+        // The quality level is switched before capturing, with expensive changes off, and is not
+        // restored here.
+        QualitySettings.SetQualityLevel(1, false);
+
+        // ScreenshotScale (1..16) is the capture's size multiplier; the file is written
+        // asynchronously, so the logged path may not exist yet.
+        ScreenCapture.CaptureScreenshot(scPath, settings.ScreenshotScale.value);
+    }
+}
