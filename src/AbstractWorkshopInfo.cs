@@ -39,6 +39,14 @@ public abstract partial class AbstractWorkshopInfo : BuildingInfo
 	}
 
 	/// <summary>
+	/// True when a workshop named in InheritRecipiesFrom may make the recipe.
+	/// </summary>
+	private bool CanProduceRecipieViaInheritance(string[] recipieWorkshops)
+	{
+		return (InheritRecipiesFrom ?? string.Empty).ToLower().CommaSplit().Any(recipieWorkshops.Contains);
+	}
+
+	/// <summary>
 	/// Throws on a workshop with no recipes, since Max of an empty sequence has no value.
 	/// </summary>
 	public int MaxInputs => recipies.Select(r => r.inputs.Length).Max();

@@ -110,7 +110,7 @@ public class DoBuild : AbstractDo
     /// </summary>
     public virtual GameObject Create(Tile tile)
     {
-        var go = objectFactory.Create(type, tile.x, tile.y, null, 0f, rotation: rotation, faction: Faction.Player);
+        var go = objectFactory.Create(type, tile.x, tile.y, null, 0f, rot: rotation, faction: Faction.Player);
 
         var building = go.GetObjectType().buildingInfo;
         if (building != null && !building.CanOverlap)
@@ -177,7 +177,7 @@ public class DoBuild : AbstractDo
         // occupies tiles and can make later overlapping tiles invalid.
         foreach(var t in tiles.Where(tile => Valid(tile)))
         {
-            soundEvent.Fire("PlaceBuilding");
+            soundEvent.Fire("PlaceBuilding", null);
             var go = Create(t);
             var ctrl = go.GetComponent<ActorCC>();
             ctrl?.Activate();
@@ -218,7 +218,7 @@ public class DoCancelOrder : AbstractDo
     /// </summary>
     public override void OnSelect(GameObject go, IEnumerable<Tile> tiles)
     {
-        soundEvent.Fire("PlaceZone");
+        soundEvent.Fire("PlaceZone", null);
         CancelMiningJobs(tiles);
         CancelLoadingJobs(tiles);
     }
@@ -253,7 +253,7 @@ public class DoDebugBuild : DoBuild
 
     public override GameObject Create(Tile tile)
     {
-        var go = objectFactory.Create(type, tile.x, tile.y, null, 0f, rotation:rotation, faction:inputUtil.control()? Faction.Enemy : Faction.Player);
+        var go = objectFactory.Create(type, tile.x, tile.y, null, 0f, rot:rotation, faction:inputUtil.control()? Faction.Enemy : Faction.Player);
         go?.GetComponent<PlantCC>()?.Grow(1000);
 
         // Placing a track ends the current action and begins laying a track from the new piece
@@ -346,7 +346,7 @@ public class DoRemoveZone : AbstractDo
 
     public override void OnSelect(GameObject go, IEnumerable<Tile> tiles)
     {
-        soundEvent.Fire("PlaceZone");
+        soundEvent.Fire("PlaceZone", null);
         if(inputUtil.control() && debugModeState.active)
         {
             // Distinct stops an object that sits on several selected tiles from being destroyed

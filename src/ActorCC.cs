@@ -1,10 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Zenject;
 using UniRx;
-using static Actions;
+using Actions;
 
 [Serializable]
 public class ActorCC : WorldObjectController<ActorInfo>, IArrowCreator, ISerializationCallbackReceiver {
@@ -86,6 +87,13 @@ public class ActorCC : WorldObjectController<ActorInfo>, IArrowCreator, ISeriali
 		if (faction != null) {
 			faction.All.Remove(this);
 		}
+	}
+
+	/// <summary>
+	/// Living actors within sight whose faction is hostile to this actor's.
+	/// </summary>
+	public IEnumerable<ActorCC> VisibleEnemies() {
+		return VisibleActors().Where(a => faction != null && faction.isHostile(a.faction));
 	}
 
 	internal bool CanAccess(GameObject o) {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Zenject;
 
 [Serializable]
-[Bind(Bind.From.New, Bind.As.Single, canBeInjectedSelf: true)]
+[Bind(Bind.From.New, Bind.As.Single)]
 public class ActorColorRestriction {
 
 	[SerializeField] List<int> colors = new List<int>();

@@ -203,7 +203,7 @@ public class ActorWorkSystem : ISerializationCallbackReceiver
         // into 9.
         if (Mathf.FloorToInt(taskgrouplevel[tg]) != Mathf.FloorToInt(stat))
         {
-            soundEvent.Fire("JingleLevelUp");
+            soundEvent.Fire("JingleLevelUp", null);
 
             popupFactory
                 .Create(actor.transform.position, Color.yellow, tg.name + "\nLVL↑ " + Mathf.FloorToInt(stat));
@@ -235,7 +235,7 @@ public class ActorWorkSystem : ISerializationCallbackReceiver
 
         if (Mathf.FloorToInt(workshoplevel[wt.name]) != Mathf.FloorToInt(stat))
         {
-            soundEvent.Fire("JingleLevelUp");
+            soundEvent.Fire("JingleLevelUp", null);
 
             popupFactory
                 .Create(actor.transform.position, Color.yellow, wt.localizedName + "\nLVL↑ " + Mathf.FloorToInt(stat));

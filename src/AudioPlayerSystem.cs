@@ -3,7 +3,7 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single)]
+[Bind(Bind.From.New, Bind.As.Single, false)]
 public class AudioPlayerSystem {
     [Inject]
     AudioCollection audioCollection;

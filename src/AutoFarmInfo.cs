@@ -1,5 +1,4 @@
 using System;
-using ExtGameObject = com.spacepuppy.ExtGameObject;
 using UniRx;
 using UnityEngine;
 using Vexe.Runtime.Extensions;

@@ -48,6 +48,22 @@ public class BehavioursCombat
     }
 
     /// <summary>
+    /// Follows and attacks the nearest visible enemy; returns null when none is in sight.
+    /// </summary>
+    public Actions.Task Attack(ActorCC actor)
+    {
+        var enemy = actor.VisibleEnemies().OrderBy(e => actor.Dist2(e)).FirstOrDefault();
+        if (enemy != null)
+        {
+            return taskPool.Spawn().Init(
+                followPool.Spawn().Init(enemy.gameObject),
+                attackPool.Spawn().Init(enemy.GetComponent<HitpointCC>())
+            );
+        }
+        return null;
+    }
+
+    /// <summary>
     /// Follows a random enemy of the actor's faction; returns null when there are no enemies.
     /// </summary>
     public Actions.Task ApproachRandomEnemyOnMap(ActorCC actor)

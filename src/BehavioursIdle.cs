@@ -85,6 +85,29 @@ public partial class BehavioursIdle
 		return null;
 	}
 
+	/// <summary>
+	/// Animals stay near their herd: with the chance their type gives, they wander to a tile
+	/// around another living actor of the same type.
+	/// </summary>
+	private Task WanderToHerd(ActorCC actor)
+	{
+		if (!actor.type.Animal || Random.value >= actor.type.HerdingBehavior)
+		{
+			return null;
+		}
+		ActorCC mate = actors.NotNull().Where(ActorCC.Alive).Where(a => a != actor && a.type == actor.type).RandomOrDefault();
+		if (mate == null)
+		{
+			return null;
+		}
+		Tile tile = tileManager.RandomTileAroundWhere(mate.gameObject, Tile.IsOnNavMesh, 3, 100);
+		if (tile != null)
+		{
+			return taskPool.Spawn().Init(new AbstractAction[1] { wanderPool.Spawn().Init(tile) });
+		}
+		return null;
+	}
+
 	private Task WanderRandomly(ActorCC actor)
 	{
 		Tile tile = tileManager.RandomTileAroundWhere(actor.gameObject, Tile.IsOnNavMesh, 5, 100);

@@ -1,4 +1,5 @@
 using BundleCycleAStarPlusPlus.GoblinAI;
+using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
@@ -56,6 +57,88 @@ public class BehavioursLogistics
 			return taskPool.Spawn().Init(gotoPool.Spawn().Init(logisticsJobSegment.job.item), pickupPool.Spawn().Init(logisticsJobSegment.job.item), gotoPool.Spawn().Init(logisticsJobSegment.targettile), dropPool.Spawn().Init(logisticsJobSegment.targettile, logisticsJobSegment.job.item));
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// Carries the nearest storable item to a free tile of the first stockpile that can take it.
+	/// </summary>
+	public Task Stockpile(ActorCC actor)
+	{
+		foreach (StockpileZoneCC sp in stockpileZones.NotNull())
+		{
+			foreach (GameObject item in ItemsThatCanBeStoredInStockpile(actor, sp).OrderBy(i => actor.gameObject.Dist2(i)))
+			{
+				Tile tile = sp.GetFreeTiles(item.GetObjectType()).Where(actor.CanAccess).FirstOrDefault();
+				if (tile != null)
+				{
+					return taskPool.Spawn().Init(gotoPool.Spawn().Init(item), pickupPool.Spawn().Init(item), gotoPool.Spawn().Init(tile), dropPool.Spawn().Init(tile, item));
+				}
+			}
+		}
+		return null;
+	}
+
+	public IEnumerable<GameObject> ItemsThatCanBeStoredInStockpile(ActorCC actor, StockpileZoneCC sp)
+	{
+		return from item in tagRepo.Items
+			where item != null && item.Available() && actor.CanAccess(item) && zoneManager.NotStored(item)
+			where sp.WantsToHave(item) && sp.CanTakeMoreOf(item.GetObjectType())
+			select item;
+	}
+
+	/// <summary>
+	/// Carries the nearest item marked for loading to the ship and loads it, like Unload backwards.
+	/// </summary>
+	public Task Load(ActorCC actor)
+	{
+		ShipCC instance = ShipCC.instance;
+		if (instance == null)
+		{
+			return null;
+		}
+		GameObject item = (from j in loadingJobs.NotNull()
+			where j.gameObject.Available() && actor.CanAccess(j.gameObject)
+			orderby actor.gameObject.Dist2(j.gameObject)
+			select j.gameObject).FirstOrDefault();
+		if (item == null)
+		{
+			return null;
+		}
+		bool tileValid(Tile t)
+		{
+			if (actor.CanAccess(t))
+			{
+				return Tile.IsWalkable(t);
+			}
+			return false;
+		}
+		Tile tile = tileManager.NearestTileWhere(instance.gameObject, tileValid, 30) ?? tileManager.NearestTileWhere(instance.gameObject, Tile.IsWalkable, 30);
+		if (tile == null)
+		{
+			return null;
+		}
+		return taskPool.Spawn().Init(gotoPool.Spawn().Init(item), pickupPool.Spawn().Init(item), gotoPool.Spawn().Init(tile, true, 1f, false), loadPool.Spawn().Init(instance, item));
+	}
+
+	/// <summary>
+	/// Carries the nearest item that is not on a belt onto the first free belt of a line.
+	/// </summary>
+	public Task LoadOntoBelt(ActorCC actor)
+	{
+		ConveyorBeltCC belt = conveyorBeltCCs.NotNull().Where(CanBeLoadedOn).Where(b => actor.CanAccess(b)).FirstOrDefault();
+		if (belt == null)
+		{
+			return null;
+		}
+		GameObject item = (from i in tagRepo.Items
+			where i != null && i.Available() && actor.CanAccess(i) && NotOnConveyorBelt(i)
+			orderby belt.gameObject.Dist2(i)
+			select i).FirstOrDefault();
+		if (item == null)
+		{
+			return null;
+		}
+		return taskPool.Spawn().Init(gotoPool.Spawn().Init(item), pickupPool.Spawn().Init(item), gotoPool.Spawn().Init(belt.tile), diContainer.Instantiate<DropOntoBelt>().Init(belt, item));
 	}
 
 	public bool CanBeLoadedOn(ConveyorBeltCC b)

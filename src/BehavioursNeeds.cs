@@ -96,7 +96,7 @@ public class BehavioursNeeds
 			// accessible, suitable for the actor and free.
 			foreach (HouseCC item in from h in houseCollection.AvailableElements().Where(BehaviourEnabled).Where(actor.CanAccess)
 				where actor.CanLiveIn(h)
-				where h.Free()
+				where HouseCC.Free(h)
 				select h)
 			{
 				return taskPool.Spawn().Init(new AbstractAction[2]

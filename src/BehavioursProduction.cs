@@ -10,7 +10,7 @@ using Actions;
 /// Single shared instance; its public methods are handed to TaskTypeRepo as task generators, so
 /// each must return null when it has nothing to offer.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single, 255)]
+[Bind(Bind.From.New, Bind.As.Single, scene: 255)]
 public class BehavioursProduction {
     [Inject] ObjectTypeRepo objectTypeRepo;
     [Inject] TileManager tileManager;
@@ -38,7 +38,7 @@ public class BehavioursProduction {
         // outside territory.
         foreach (var task in constructionControllers.NotNull().AvailableElements().Where(cc => actor.CanAccess(cc) || cc?.gameObject?.Meta()?.type?.recipeInfo?.CanBuildOutsideTerritory == true).OrderByDistanceTo(actor)) {
             bool canBuildOutsideTerritory = task?.gameObject?.Meta()?.type?.recipeInfo?.CanBuildOutsideTerritory == true;
-            task.ingredients = recipieUtil.FetchIngredients(recipieUtil.BuiltFrom(task.type), actor, canBuildOutsideTerritory: canBuildOutsideTerritory);
+            task.ingredients = recipieUtil.FetchIngredients(recipieUtil.BuiltFrom(task.type), actor, ignoreAccess: canBuildOutsideTerritory);
             // Null means the recipe cannot be fully supplied yet, so the next site is tried.
             if(task.ingredients == null) continue;
             var tasks = new List<ConstructionJobCC>();

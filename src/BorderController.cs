@@ -7,7 +7,7 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-[Bind (Bind.From.NewComponentOnNewGameObject, Bind.As.Single, nonlazy: false, order: 9)] public partial class BorderController: MonoBehaviour {
+[Bind (Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, scene: 9)] public partial class BorderController: MonoBehaviour {
     [Inject]private TileManager tileManager;
     [Inject]private MapSizeInfo mapSize;
     [Inject]private ObjectFactory objectFactory;
@@ -67,6 +67,23 @@ using Zenject;
         tileManager.Get (x, y).faction != tileManager.Get (x, y + 1).faction;
     }
     
+    /// <summary>
+    /// One marker on every owned tile at a border, in the colour of the claim that owns it.
+    /// </summary>
+    void CreateMarkers () {
+        var markerType = objectTypeRepo.Get ("BorderMarker");
+        for (int x = 0; x < mapSize - 1; x++) {
+            for (int y = 0; y < mapSize - 1; y++) {
+                var t = tileManager.Get (x, y);
+                if (t.faction == null || !OnBorder (x, y))
+                    continue;
+                var m = objectFactory.Create (markerType, x, y);
+                voxelUpdater.Apply (m, markerType.modelInfo.Prefabs[t.color].Last ());
+                bordermarkers.Add (m);
+            }
+        }
+    }
+
     void RemoveOldMarkers () {
         foreach (var m in bordermarkers) {
             if (m != null)

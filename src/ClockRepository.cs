@@ -5,7 +5,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
 
-[Zenject.Bind(Zenject.Bind.From.New, Zenject.Bind.As.Single)]
+[Bind(Bind.From.New, Bind.As.Single)]
 public class ClockRepository
 {
     /// <summary>

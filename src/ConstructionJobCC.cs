@@ -4,11 +4,6 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-public interface IArrowCreator
-{
-	void OnCreateArrows(ArrowManager am);
-}
-
 [Serializable]
 public class ConstructionJobCC : WorldObjectController<BuildingRecipeInfo>, ISerializationCallbackReceiver, IArrowCreator
 {

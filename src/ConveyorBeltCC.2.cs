@@ -1,6 +1,5 @@
 using UnityEngine;
 using Vexe.Runtime.Extensions;
-using ExtGameObject = com.spacepuppy.ExtGameObject;
 
 public partial class ConveyorBeltCC : ISerializationCallbackReceiver
 

@@ -4,8 +4,6 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using Vexe.Runtime.Extensions;
-using Bind = Zenject.Bind;
-using ExtGameObject = com.spacepuppy.ExtGameObject;
 
 [Bind]
 public class TwoWayLookProcessorCB : TwoWayLookProcessor<ConveyorBeltCC>

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using TMPro;
 using UnityEngine;
 using VolumetricFogAndMist;
-using static Signal;
+using Signal;
 using Zenject;
 
 [Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 255)]

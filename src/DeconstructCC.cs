@@ -61,7 +61,7 @@ public class DeconstructCC : MetaWorldObjectController
 					if (UnityEngine.Random.value < recoveryChance)
 					{
 						// Returned ingredients go on the nearest free tile within 30 tiles.
-						Tile tile = tileManager.NearestTileWhere(gameObject, Tile.Free, maxDist:30);
+						Tile tile = tileManager.NearestTileWhere(gameObject, Tile.Free, maxrange:30);
 						GameObject spawned = objectFactory.Create(ingredient, tile);
 					}
 				}

@@ -24,8 +24,16 @@ public class DepotStorageCC : PickerCC<DepotInfo>, ISerializationCallbackReceive
         return this.outputLogisticsClients;
     }
 
+    /// <summary>
+    /// Draws a link arrow to each output client, as ZeppelinStationCC does for its targets.
+    /// </summary>
     public void OnCreateArrows(ArrowManager am)
     {
+        foreach (MonoBehaviour target in this.outputLogisticsClients.OfType<MonoBehaviour>().NotNull())
+        {
+            Vector3 end = target is ZoneCC zone ? zone.GetCenter(false) : target.transform.position + Vector3.up * 0.5f;
+            am.CreateArrow(gameObject.transform, transform.position + Vector3.up * 0.5f, end, am.cLogisticsConnection);
+        }
     }
 
     public IEnumerable<GameObject> ProvidedItems()

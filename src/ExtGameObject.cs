@@ -114,7 +114,7 @@ public static class ExtGameObject
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void Reserve(this GameObject[] gos, object owner)
     {
-        owner._Add(gos);
+        ReservedResources._Add(owner, (object)gos);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -296,6 +296,30 @@ public static class ExtGameObject
     public static IEnumerable<GameObject> InRangeOf(this IEnumerable<GameObject> list, MonoBehaviour mb, int range = 15)
     {
         return list.Where(mb.gameObject.InRange(range));
+    }
+
+    /// <summary>
+    /// Nearest first, by squared distance to mb.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static IEnumerable<GameObject> OrderByDistanceTo(this IEnumerable<GameObject> list, MonoBehaviour mb)
+    {
+        return list.OrderBy(go => mb.gameObject.Dist2(go));
+    }
+
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static IEnumerable<T> OrderByDistanceTo<T>(this IEnumerable<T> list, MonoBehaviour mb) where T : Component
+    {
+        return list.OrderBy(c => mb.gameObject.Dist2(c));
+    }
+
+    /// <summary>
+    /// Subscribes ignoring the pushed value; returns the subscription, so AddTo can follow.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static IDisposable SubscribeVoid<T>(this IObservable<T> source, Action action)
+    {
+        return source.Subscribe(_ => action());
     }
 
 

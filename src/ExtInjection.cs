@@ -14,6 +14,14 @@ public static class ExtInjection {
 		return activeContainer.InstantiateComponent<T>(go);
 	}
 
+	/// <summary>
+	/// The arguments fill the constructor parameters of their types; the rest are injected.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.AggressiveInlining)]
+	public static T InstantiateParams<T>(this DiContainer container, params object[] args) {
+		return container.Instantiate<T>(args);
+	}
+
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	public static void Inject(this object go) {
 		activeContainer.Inject(go);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using static StaticLinq;
 using UnityEngine;
 using Zenject;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Zenject;
-using Util = Ext.Util;
 
 /// <summary>
 /// Farm zone: classifies each tile as till, plant, grow, harvest or ignore, and feeds crop output

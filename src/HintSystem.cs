@@ -6,7 +6,7 @@ using System;
 using System.Linq;
 using UniRx;
 
-[ Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, Order = 1 ) ]
+[ Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, 1 ) ]
 public class HintSystem: MonoBehaviour
 {
     [Inject] TutorialMessage message;

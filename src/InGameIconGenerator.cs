@@ -105,6 +105,7 @@ public class InGameIconGenerator : MonoBehaviour
             templatesToDoWhenIdle.RemoveAt(0);
             Execute();
         } else if(currentToDo == null && initialised) {
+            generatorFinished.Fire();
             Destroy(gameObject);
         }
     }
@@ -169,7 +170,12 @@ public class InGameIconGenerator : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// In debug mode every icon is also written to IconFileBase/name.png.
+    /// </summary>
     void ExportImage(string name, Texture2D texture)
     {
+        if (settings.Debug)
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(pathLibrary.IconFileBase, name + ".png"), texture.EncodeToPNG());
     }
 }

@@ -2,7 +2,6 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using Vexe.Runtime.Extensions;
-using ExtGameObject = com.spacepuppy.ExtGameObject;
 
 [System.Serializable]
 public partial class InserterCC : BuildingCC<InserterInfo>, ISerializationCallbackReceiver

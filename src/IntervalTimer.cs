@@ -7,7 +7,7 @@ using Zenject;
 /// Single instance: a second instance would start a second set of intervals and every tick would
 /// fire twice.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single)]
+[Bind(Bind.From.New, Bind.As.Single, false)]
 public class IntervalTimer 
 {
     [Inject]

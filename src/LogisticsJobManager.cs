@@ -1,9 +1,7 @@
-using Ext;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Zenject;
-using Util = Ext.Util;
 
 [Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
 public class LogisticsJobManager

@@ -1,4 +1,3 @@
-using Ext;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
 using System;
 
-[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, 255)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 255)]
 public class MainMenuSceneInstaller : MonoInstaller<MainMenuSceneInstaller>
 {
     public override void InstallBindings()
@@ -14,7 +14,7 @@ public class MainMenuSceneInstaller : MonoInstaller<MainMenuSceneInstaller>
         // container.
         ExtInjection.activeContainer = Container;
 
-        GeneralDependencies.GeneralBindings(this.Container, MapSizeInfo.MapSizeType.Diorama);
+        GeneralDependencies.GeneralBindings(this.Container, Bind.SceneMenu);
 
         BindMap();
 

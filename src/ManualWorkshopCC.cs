@@ -145,7 +145,7 @@ public class StockpileCollection : List<StockpileZoneCC>, ISerializationCallback
 				continue;
 			string serializedZone = null;
 			// Zones that cannot be turned into a string are left out of the save.
-			SerializationUtil.ZoneToString(z, out serializedZone);
+			SerializationUtil.ZoneToString(z, ref serializedZone);
 			if (serializedZone != null)
 				_elements.Add(serializedZone);
 		}
@@ -163,8 +163,8 @@ public class StockpileCollection : List<StockpileZoneCC>, ISerializationCallback
 	{
 		foreach (var zOSSD in _elements)
 		{
-			StockpileZoneCC z;
-			zoneManager.StringToZone(zOSSD, out z);
+			StockpileZoneCC z = null;
+			zoneManager.StringToZone(zOSSD, ref z);
 			if (z != null)
 				this.Add(z);
 		}

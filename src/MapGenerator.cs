@@ -262,7 +262,7 @@ public class MapGenerator : AbstractMapGenerator
 				// its place.
 				if (!tooCloseToPlayer || !hostileTypes.Contains(kvp.Key))
 				{
-					mapSpawner.DoSpawn(v, kvp.Key);
+					mapSpawner.DoSpawn(v, kvp.Key, kvp.Key.baseInfo.Faction, true);
 				}
 
 				break;

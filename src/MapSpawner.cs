@@ -6,9 +6,9 @@ using ConcurrentCollections;
 using System;
 using Voxels;
 
-[Zenject.Bind(Zenject.Bind.From.New,
-    Zenject.Bind.As.Single,
-    instantiateUponBinding: true)]
+[Bind(Bind.From.New,
+    Bind.As.Single,
+    lazy: false)]
 public class MapSpawner
 {
     [Zenject.Inject]
@@ -123,7 +123,7 @@ public class MapSpawner
                 oy = r.NextGaussianInt(basey, clusterextent);
             }
             var terrainType = tileManager.mapgenerator.GetTerrainType(ox, oy);
-            if (!ignorespawnfreq && type != null && type.CalcSpawnFrequency(terrainType) < 0.0001)
+            if (!ignorespawnfreq && type != null && type.CalcSpawnFrequency(terrainType, (tileManager.mapgenerator as MapGenerator)?.spawnmodifierinfo) < 0.0001)
             {
                 continue;
             }

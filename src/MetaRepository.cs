@@ -17,7 +17,7 @@ public static class MetaRepository
     {
         foreach (var k in Dict.Keys)
         {
-
+            if (k == null) Debug.LogError("Null or destroyed key in MetaRepository.Dict");
         }
         foreach (var kvp in Dict)
         {
@@ -29,7 +29,7 @@ public static class MetaRepository
 
         foreach (var k in GoDict.Keys)
         {
-
+            if (string.IsNullOrEmpty(k)) Debug.LogError("Empty key in MetaRepository.GoDict");
         }
         foreach (var kvp in GoDict)
         {

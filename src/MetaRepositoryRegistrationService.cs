@@ -44,5 +44,8 @@ public class MetaRepositoryRegistrationService {
 	}
 
 	internal void AssertEmpty() {
+		foreach (var go in MetaRepository.GoDict.Keys) {
+			Debug.LogError($"MetaRepository not empty: {go}");
+		}
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 using Zenject;
 using Random = UnityEngine.Random;
 
-[Zenject.Bind(Zenject.Bind.From.New, Zenject.Bind.As.Single)]
+[Bind(Bind.From.New, Bind.As.Single)]
 public class MiningExecutor
 {
     [Inject] private ObjectFactory objectFactory;

@@ -3,7 +3,7 @@ using Zenject;
 using UnityEngine.EventSystems;
 using System.Linq;
 
-[Bind(FromComponentOn = BindFromPrefabEnum.PrefabInstance, AsEnum = AsEnum.Single, NonLazy = true, TerminalPriority = FirstOrLastEnum.First, Filename = "ui/MouseController")]
+[Bind(Bind.From.PrefabInstance, Bind.As.Single, false, "ui/MouseController")]
 public class MouseController : MonoBehaviour
 {
 

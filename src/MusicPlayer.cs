@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Zenject;
 using UnityEngine.SceneManagement;
+using UniRx;
 
 [Bind(Bind.From.PrefabInstance, Bind.As.Single, false, "audio/MusicAndAmbience")]
 public class MusicPlayer : MonoBehaviour {

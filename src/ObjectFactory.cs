@@ -63,6 +63,15 @@ public class ObjectFactory
         return Create(type, at.x, at.y, null);
     }
 
+    /// <summary>
+    /// At the origin; the caller parents or places it.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public GameObject Create(string type)
+    {
+        return Create(type, 0, 0);
+    }
+
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public GameObject Create(string type, float x, float y, GameObject parent = null, float z = 0, float rot = 0, int variation = -1, Faction faction = null, bool registerToMetaRepository = true)
     {

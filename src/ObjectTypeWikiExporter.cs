@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Linq;
 using Zenject;
+using UniRx;
 
 [Bind(Bind.From.New, Bind.As.Single, false, null, null, 2)]
 public class ObjectTypeWikiExporter
@@ -14,8 +15,16 @@ public class ObjectTypeWikiExporter
 
     [Inject] RecipieUtil recipieUtil;
 
+    /// <summary>
+    /// Like ObjectTreeExporter, exports a few frames after injection, here every type's wiki text.
+    /// </summary>
     [Inject] void Init()
     {
+        Observable.TimerFrame(5).SubscribeVoid(() =>
+        {
+            System.IO.Directory.CreateDirectory(pathLibrary.Directory);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(pathLibrary.Directory, "wiki.txt"), typeRepo.All.Select(ToWikiString).Cat(""));
+        });
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ public class ObjectiveGroupUpdater : MonoBehaviour {
 
 	void TrackTutorials() {
 		if (objectiveGroup.info.tutorialnum != -1) {
-			Analytics.AnalyticsEvent.TutorialStep(objectiveGroup.info.tutorialnum, objectiveGroup.info.groupid);
+			UnityEngine.Analytics.AnalyticsEvent.TutorialStep(objectiveGroup.info.tutorialnum, objectiveGroup.info.groupid);
 		}
 	}
 

@@ -3,7 +3,7 @@ using System.Linq;
 using Zenject;
 using System.Collections.Generic;
 
-[Bind(FromComponentOn = BindFromPrefabEnum.NewComponentOnNewGameObject, NonLazy = true)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false)]
 public class OutlineManager : MonoBehaviour {
 
     private GameObject CurrentSelectionArrow;

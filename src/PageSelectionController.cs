@@ -1,11 +1,6 @@
 using TMPro;
 using UnityEngine;
 
-public interface IPageSelectionClient {
-    int NumberOfPages();
-    void ShowPage(int i);
-}
-
 public class PageSelectionController : MonoBehaviour {
 
     public WelmeraButton LeftButton;

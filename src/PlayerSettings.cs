@@ -91,7 +91,7 @@ public class Setting
     {
         // Injects from inside the constructor, so the field initialisers in PlayerSettings need
         // the DI context to be ready when it is built.
-        this.InjectFromDI();
+        this.Inject();
 
         this.min = min;
         this.max = max;

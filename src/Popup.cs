@@ -43,7 +43,7 @@ public class PopupCC : WorldObjectController<PopupInfo> {
 /// <summary>
 /// A single instance created from new and bound eagerly.
 /// </summary>
-[Bind (Bind.From.New, Bind.As.Single, nonlazy: true, order: 255)]
+[Bind (Bind.From.New, Bind.As.Single, lazy: false, scene: 255)]
 public class PopupFactory {
     [Inject]DiContainer diContainer;
     public void Create (Vector3 position, Color color, string text) {

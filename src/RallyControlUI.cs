@@ -3,7 +3,7 @@ using Zenject;
 using UnityEngine;
 using UnityEngine.Events;
 
-[Bind(FromComponentOn = BindFromPrefabEnum.NewComponentOnNewGameObject, NonLazy = true)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false)]
 public class RallyControlUI : ModalPanel
 {
     public GameObject container;
@@ -50,7 +50,7 @@ public class DoRally : AbstractDo
 
     public override void OnSelect(GameObject go, System.Collections.Generic.IEnumerable<Tile> tiles)
     {
-        soundEvent.Fire("PlaceZone");
+        soundEvent.Fire("PlaceZone", null);
         if ( tiles.Count() > 0 )
         {
             rallySystem.SetRallyPoint(tiles.First());

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Zenject;
 
-[Bind(FromFactory = FromFactoryEnum.New)]
+[Bind(Bind.From.New)]
 public class RallySystem
 {
     public GameObject rallyFlag;

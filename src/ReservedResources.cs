@@ -113,10 +113,17 @@ public class ReservedResources {
 	internal static void CheckForNull() {
 		
 		foreach (var item in reserved) {
+			if (Dead(item.Key) || Dead(item.Value)) Debug.LogError($"Null or destroyed entry in ReservedResources.reserved: {item.Key} by {item.Value}");
 		}
 		foreach (var b in blocked) {
+			if (Dead(b)) Debug.LogError("Null or destroyed entry in ReservedResources.blocked");
 		}
 		foreach (var item2 in unblockTime) {
+			if (Dead(item2.Key)) Debug.LogError("Null or destroyed entry in ReservedResources.unblockTime");
 		}
+	}
+
+	private static bool Dead(object o) {
+		return o == null || (o is UnityEngine.Object u && u == null);
 	}
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false)]
 public class ScreenShotWatchdog : MonoBehaviour
 {
     [Inject] PlayerSettings settings;

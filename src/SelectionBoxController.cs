@@ -4,10 +4,9 @@ using UniRx;
 
 [Bind(
     
-    FromComponentOn = BindFromPrefabEnum.ComponentInHierarchy, 
-    AsEnum = AsEnum.Single,
-    NonLazy = true, 
-    TerminalPriority = FirstOrLastEnum.First
+    Bind.From.ComponentInHierarchy, 
+    Bind.As.Single,
+    false
 
     )]
 

@@ -2,10 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Zenject;
-using TileTypes;
 using UniRx;
 
-[Bind(ToMethod = true, AsEnum = AsEnum.Single, InitPriority = 9)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, 9)]
 public class SelectionController
 {
 

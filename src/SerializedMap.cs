@@ -59,11 +59,11 @@ public class SerializedMap : ISerializationCallbackReceiver
 	{
 		this.Inject();
 
-		// Saves without a tile array rebuild the map from generation settings, without monsters.
+		// Saves without a tile array regenerate the map without objects; the save restores those.
 		if (_tiles == null)
 		{
 			Debug.LogWarning("Legacy deserialization");
-			yield return tileFactoryMG.BuildMap(isFile: false, doSpawnMonsters: false);
+			yield return tileFactoryMG.BuildMap(spawnObjects: false, spawnSoil: false);
 		}
 		else
 		{

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using Zenject;
 
-[Bind(FromFactory = FromFactoryEnum.New)]
+[Bind(Bind.From.New)]
 public class SettlerHeadCreator
 {
     [Inject] UIRepo uiRepo;

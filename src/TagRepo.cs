@@ -66,17 +66,18 @@ public class TagRepo
 
     public void CheckForNull()
     {
-        foreach (var i in AllObjects)           { }
-        foreach (var i in Items)                { }
-        foreach (var i in Drink)                { }
-        foreach (var i in Food)                 { }
-        foreach (var i in StuffWotBlocks)       { }
+        foreach (var i in AllObjects)           { if (i == null) Debug.LogError("Null entry in TagRepo.AllObjects"); }
+        foreach (var i in Items)                { if (i == null) Debug.LogError("Null entry in TagRepo.Items"); }
+        foreach (var i in Drink)                { if (i == null) Debug.LogError("Null entry in TagRepo.Drink"); }
+        foreach (var i in Food)                 { if (i == null) Debug.LogError("Null entry in TagRepo.Food"); }
+        foreach (var i in StuffWotBlocks)       { if (i == null) Debug.LogError("Null entry in TagRepo.StuffWotBlocks"); }
     }
 
     internal void AssertEmpty()
     {
         foreach (var go in AllObjects)
         {
+            Debug.LogError($"TagRepo not empty: {go}");
         }
     }
 

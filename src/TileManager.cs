@@ -8,9 +8,9 @@ using Zenject;
 using UnityEngine.Profiling;
 using ConcurrentCollections;
 
-[Zenject.Bind(Zenject.Bind.From.New,
-    Zenject.Bind.As.Single,
-    instantiateUponBinding: true)]
+[Bind(Bind.From.New,
+    Bind.As.Single,
+    lazy: false)]
 public class TileManager
 {
     public TileRow[] tiles;

@@ -26,6 +26,11 @@ public class ToolManagementScreen : ModalPanel, IPageSelectionClient
     {
     }
 
+    public override string ButtonID()
+    {
+        return "ToolMenu";
+    }
+
     private List<ToolCC> Tools
     {
         get

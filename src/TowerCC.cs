@@ -34,8 +34,19 @@ public class TowerCC : BuildingCC<TowerInfo>
 			.FirstOrDefault();
 	}
 
+	[NonSerialized]
+	private float lastShot = float.MinValue;
+
+	/// <summary>
+	/// True once 1/FireFrequency seconds have passed since the last shot, which it then records.
+	/// </summary>
 	public bool CanFire()
 	{
+		if (Time.time - lastShot < 1f / type.FireFrequency)
+		{
+			return false;
+		}
+		lastShot = Time.time;
 		return true;
 	}
 
@@ -48,8 +59,7 @@ public class TowerCC : BuildingCC<TowerInfo>
 
 
 	/// <summary>
-	/// Faces the target and fires whenever CanFire allows, which with the code shown is every
-	/// frame.
+	/// Faces the target and fires whenever CanFire allows.
 	/// </summary>
 	public void Update()
 	{

@@ -114,7 +114,7 @@ public class TrainWagonCC : WorldObjectController<TrainWagonInfo>, ISerializatio
     this.Inject();
     // The connection is serialized within the wagon, so it needs its own injection and transform
     // after load.
-    this.Inject(trackConnection);
+    trackConnection.Inject();
 
     trackConnection.transform = transform;
 

@@ -14,7 +14,7 @@ public class TransportJobFactory
 		// The task walks to the spot, then drops the item there.
 		return taskPool.Spawn().Init
 		(
-			diContainer.Instantiate<Goto>().Init(stockpilespot, detrigger: 0.125f),
+			diContainer.Instantiate<Goto>().Init(stockpilespot, _targetdist: 0.125f),
 			diContainer.Instantiate<Drop>().Init(stockpilespot, item)
 		);
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Zenject;
 
-[Bind(ToMethod = false, AsEnum = AsEnum.Single, NonLazy = true, InitPriority = 1)]
+[Bind(Bind.From.New, Bind.As.Single, false, null, null, 1)]
 public class UnitySelectionSlave {
 
     [Inject]

@@ -3,7 +3,6 @@ using UniRx;
 using UnityEngine;
 using Vexe.Runtime.Extensions;
 using Zenject;
-using ExtGameObject = com.spacepuppy.ExtGameObject;
 
 /// <summary>
 /// Keeps at most one connector toward the right neighbour and one toward the forward neighbour, so

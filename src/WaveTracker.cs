@@ -4,9 +4,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zenject;
 
-[Zenject.Bind(Zenject.Bind.From.New,
-    Zenject.Bind.As.Single,
-    instantiateUponBinding: true)]
+[Bind(Bind.From.New,
+    Bind.As.Single,
+    lazy: false)]
 public class WaveTracker
 {
     List<WaveInfo> wavesLeft = new List<WaveInfo>();

@@ -1,7 +1,7 @@
 using UnityEngine.PostProcessing;
 using UnityEngine;
 using Zenject;
-using static Signal;
+using Signal;
 
 [Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 255)]
 public class WeatherController : MonoBehaviour

@@ -165,7 +165,7 @@ public class WelmeraButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
 			// The alpha is set at once with no fade, so the press shows without delay; OnPointerUp
 			// drops it back to the hover level.
 			canvasGroup.alpha = onClickAlpha;
-			soundEvent.Fire("Click");
+			soundEvent.Fire("Click", null);
 			onClicked.Invoke();
 			// A null or empty message means no broadcast is sent; the UnityEvent has already been
 			// invoked either way.

@@ -6,9 +6,9 @@ using UniRx;
 using Signal;
 using System;
 
-[Zenject.Bind(Zenject.Bind.From.New,
-  Zenject.Bind.As.Single,
-  instantiateUponBinding: true)]
+[Bind(Bind.From.New,
+  Bind.As.Single,
+  lazy: false)]
 public class WinLossExecutor
 {
     /// <summary>

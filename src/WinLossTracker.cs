@@ -8,9 +8,9 @@ using Zenject;
 using UnityEngine.UI;
 using UniRx;
 
-[Zenject.Bind(Zenject.Bind.From.ComponentInHierarchy,
-  Zenject.Bind.As.Single,
-  instantiateUponBinding: true)]
+[Bind(Bind.From.ComponentInHierarchy,
+  Bind.As.Single,
+  lazy: false)]
 public class WinLossTracker : MonoBehaviour
 {
     public GameObject prefabObjective;

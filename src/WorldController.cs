@@ -25,6 +25,8 @@ public class WorldController : MonoBehaviour
     [Inject] private ObjectMaterialCombiner materialCombiner;
     [Inject] private Signal.InvalidateNavmesh invalidateNavmesh;
     [Inject] private ObjectMeshCombinerStarter meshCombiner;
+    [Inject] private AutoSaver autoSaver;
+    [Inject] private LeafParticleSystemInitialiser leafParticleSystemInitialiser;
 
     public bool IsFinished = false;
 
@@ -52,7 +54,7 @@ public class WorldController : MonoBehaviour
         }
         else
         {
-            yield return tileFactory.BuildMap();
+            yield return tileFactory.BuildMap(true, true);
             objectiveWatchdog.CreateObjectivesForMap();
         }
         

@@ -180,12 +180,15 @@ public class ZoneManager {
 
 	internal void CheckForNull() {
 		foreach (var x in farmZones) {
+			if (x == null) Debug.LogError("Null entry in ZoneManager.farmZones");
 		}
 
 		foreach (var x in stockpileZones) {
+			if (x == null) Debug.LogError("Null entry in ZoneManager.stockpileZones");
 		}
 
 		foreach (var x in groveZones) {
+			if (x == null) Debug.LogError("Null entry in ZoneManager.groveZones");
 		}
 	}
 

@@ -4,6 +4,7 @@ using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.AI;
 using Zenject;
+using UniRx;
 
 namespace Tests {
     public abstract class AbstractMapBasedTest : ZenjectIntegrationTestFixture {
@@ -71,7 +72,7 @@ namespace Tests {
             // test's container.
             ExtInjection.activeContainer = Container;
 
-            GeneralDependencies.GeneralBindings(Container);
+            GeneralDependencies.GeneralBindings(Container, 9);
 
             SetupMap();
 
@@ -82,7 +83,7 @@ namespace Tests {
             PostInstall();
 
             // prepare the map by running the generation to completion.
-            var it = tileFactory.BuildMap();
+            var it = tileFactory.BuildMap(true, true);
             // The generator is drained synchronously so the map is complete before any test body
             // runs.
             while (it.MoveNext()) { }

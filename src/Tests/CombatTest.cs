@@ -1,4 +1,3 @@
-using Base;
 using UnityEngine;
 using UnityEngine.TestTools;
 using Zenject;
@@ -6,7 +5,6 @@ using ModestTree;
 using UniRx;
 using System.Linq;
 using System.Collections;
-using Tests.Utils;
 
 namespace Tests
 {

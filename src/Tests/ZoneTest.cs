@@ -66,7 +66,7 @@ namespace Tests {
       ModestTree.Assert.That(zone.GetFreeTiles(Log).Count() == 4);
       ModestTree.Assert.That(zone.GetStoredAmount(Log) == 0);
 
-      UnityEngine.GameObject l1 = objectFactory.Create(Log, 3, 3, storedByDefault: true);
+      UnityEngine.GameObject l1 = objectFactory.Create(Log, 3, 3);
       // A log placed on a stockpile tile still leaves four free tiles, so one tile can hold more
       // than one log here.
       ModestTree.Assert.That(zone.GetFreeTiles(Log).Count() == 4);
@@ -82,11 +82,11 @@ namespace Tests {
 
       //setup 2 logs
       ObjectType Log = objectTypeRepo.Get("log");
-      UnityEngine.GameObject l1 = objectFactory.Create(Log, 3, 3, storedByDefault: true);
+      UnityEngine.GameObject l1 = objectFactory.Create(Log, 3, 3);
       // Before the filter accepts logs, neither log counts as stored, even the one lying inside
       // the zone.
       ModestTree.Assert.That(zoneManager.NotStored(l1));
-      UnityEngine.GameObject l2 = objectFactory.Create(Log, 2, 3, storedByDefault: true);
+      UnityEngine.GameObject l2 = objectFactory.Create(Log, 2, 3);
       ModestTree.Assert.That(zoneManager.NotStored(l2));
 
       //initial
@@ -117,7 +117,7 @@ namespace Tests {
 
       ModestTree.Assert.That (zone.ToTill().Count() == 4);
 
-      UnityEngine.GameObject gameObject = objectFactory.Create("farmland", 3, 3, storedByDefault: true);
+      UnityEngine.GameObject gameObject = objectFactory.Create("farmland", 3, 3);
 
       ModestTree.Assert.That (zone.GetState(t) == FarmZoneCC.TileState.PLANT);
       // Placing farmland on one tile moves it to PLANT, so three of the four tiles are left to
@@ -137,8 +137,8 @@ namespace Tests {
       FarmZoneCC zone = this.CreateZone<FarmZoneCC>();
       Tile t = tileManager.Get(3, 3);
       zone.planttype = objectTypeRepo.Get("wheat");
-      UnityEngine.GameObject gameObject = objectFactory.Create("farmland", 3, 3, storedByDefault: true);
-      UnityEngine.GameObject plant_go = objectFactory.Create("wheat", 3, 3, storedByDefault: true);
+      UnityEngine.GameObject gameObject = objectFactory.Create("farmland", 3, 3);
+      UnityEngine.GameObject plant_go = objectFactory.Create("wheat", 3, 3);
 
       PlantCC plant = plant_go.GetComponent<PlantCC>();
       ModestTree.Assert.That (plant != null);
