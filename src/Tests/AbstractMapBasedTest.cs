@@ -83,7 +83,7 @@ namespace Tests {
             PostInstall();
 
             // prepare the map by running the generation to completion.
-            var it = tileFactory.BuildMap(true, true);
+            var it = tileFactory.BuildMap(false, true, false);
             // The generator is drained synchronously so the map is complete before any test body
             // runs.
             while (it.MoveNext()) { }
