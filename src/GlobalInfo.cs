@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneMenu | Bind.SceneWorldMap)]
 public class GlobalInfo
 {
     [NonSerialized]

@@ -3,7 +3,7 @@ using Zenject;
 using UnityEngine.EventSystems;
 using System.Linq;
 
-[Bind(Bind.From.PrefabInstance, Bind.As.Single, false, "ui/MouseController")]
+[Bind(Bind.From.PrefabInstance, Bind.As.Single, true, "ui/MouseController")]
 public class MouseController : MonoBehaviour
 {
 

@@ -3,7 +3,7 @@ using Zenject;
 using UnityEngine;
 using UnityEngine.Events;
 
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, false)]
 public class RallyControlUI : ModalPanel
 {
     public GameObject container;

@@ -20,7 +20,7 @@ public class SceneInstaller : MonoInstaller<SceneInstaller>
 
     private void BindSceneCCs()
     {
-        // GlobalInfo may already be bound by the shared bindings; binding it twice would make its
+        // GlobalInfo may already be bound by the scene loader; binding it twice would make its
         // resolution ambiguous.
         if (!Container.HasBinding<GlobalInfo>())
         {

@@ -31,7 +31,6 @@ public class AbstractOverlay : MonoBehaviour
     private System.Func<Tile, Color> ColorFunction;
 
     [Inject] private TileManager tileManager;
-    [Inject] private WorldController worldController;
     [Inject] private MapSizeInfo mapSize;
 
     private void Awake()

@@ -78,11 +78,19 @@ namespace Tests {
 
             // one audiolistener is necessary, since the audio players ask injection to provide global settings for volume.
             Container.Bind<AudioListener>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
+            Container.Bind<Camera>().FromNewComponentOnNewGameObject().AsSingle();
+            var scene = new GameObject("Scene");
+            scene.AddComponent<LinkOverlayToggler>();
+            scene.AddComponent<DayNight>().enabled = false;
+            scene.AddComponent<WeatherController>().enabled = false;
+            scene.AddComponent<CameraController>().enabled = false;
+            Container.Bind<ShaderInfo>().FromResolveGetter((MapInfo mi) => mi.CI<ShaderInfo>()).AsSingle();
 
             // injection can only take place if all dependencies are available (thats what the previous lines do)
             PostInstall();
 
             // prepare the map by running the generation to completion.
+            Container.Resolve<ObjectMaterialCombiner>().Initialize();
             var it = tileFactory.BuildMap(false, true, false);
             // The generator is drained synchronously so the map is complete before any test body
             // runs.

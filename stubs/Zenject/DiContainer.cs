@@ -197,8 +197,9 @@ namespace Zenject
         /// <summary>Creates every NonLazy binding, in binding order.</summary>
         internal void ResolveRoots()
         {
+            // A NonLazy scene-object binding whose object this scene lacks creates nothing.
             foreach (var b in allBindings.Where(b => b.NonLazy).ToList())
-                Provide(b, new InjectContext { Container = this, MemberType = b.Contracts[0] });
+                Provide(b, new InjectContext { Container = this, MemberType = b.Contracts[0], Optional = "hierarchy".Equals(b.Key) });
         }
 
         // ---- instantiating ----
