@@ -4,7 +4,7 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.NewComponentOnNewGameObject)]
+[Bind(Bind.From.ComponentInHierarchy)]
 public class WorldController : MonoBehaviour
 {
     [Inject] private LoadingScreenController loadingScreenController;

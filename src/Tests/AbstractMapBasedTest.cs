@@ -84,6 +84,8 @@ namespace Tests {
             scene.AddComponent<DayNight>().enabled = false;
             scene.AddComponent<WeatherController>().enabled = false;
             scene.AddComponent<CameraController>().enabled = false;
+            scene.AddComponent<WorldController>().enabled = false;
+            scene.AddComponent<WinLossTracker>();
             Container.Bind<ShaderInfo>().FromResolveGetter((MapInfo mi) => mi.CI<ShaderInfo>()).AsSingle();
 
             // injection can only take place if all dependencies are available (thats what the previous lines do)
