@@ -36,11 +36,13 @@ namespace Actions {
         
         /// <summary>
         /// Waits one frame before loading, so the belt receives the item on the next frame, not on
-        /// the first step.
+        /// the first step. The item is freed first, since the belt reserves it when it loads the
+        /// item dropped on its tile.
         /// </summary>
         public override System.Collections.IEnumerator TaskExecute(ActorCC actor, float level){
             yield return null;
-            belt.Load(item);
+            this.Free(item);
+            actor.GetComponent<CarryCC>().Drop(belt.tile);
         }
 
         public void OnBeforeSerialize()
