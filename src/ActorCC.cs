@@ -33,6 +33,7 @@ public class ActorCC : WorldObjectController<ActorInfo>, IArrowCreator, ISeriali
 	[Inject] Scout.Pool scoutPool;
 
 	[SerializeField] string _house;
+	[SerializeField] bool _activated;
 
 	public int GetActorStateModifier() {
 		return stateCollection.Score;
@@ -84,9 +85,10 @@ public class ActorCC : WorldObjectController<ActorInfo>, IArrowCreator, ISeriali
 	}
 
 	void OnDisable() {
-		if (faction != null) {
-			faction.All.Remove(this);
-		}
+		// Not through faction: ObjectDestroyer unregisters the meta that holds it before the deferred destroy.
+		Faction.Player.All.Remove(this);
+		Faction.Enemy.All.Remove(this);
+		Faction.Neutral.All.Remove(this);
 	}
 
 	/// <summary>
@@ -201,6 +203,7 @@ public class ActorCC : WorldObjectController<ActorInfo>, IArrowCreator, ISeriali
 
 	public void OnBeforeSerialize() {
 		SerializationUtil.MonoBehaviourToString(house, ref _house);
+		_activated = activated;
 	}
 	/// <summary>
 	/// Injection and the work system's back reference are restored at once, while resolving the
@@ -215,5 +218,7 @@ public class ActorCC : WorldObjectController<ActorInfo>, IArrowCreator, ISeriali
 	void OnDelayedDeserialize() {
 		colorRestriction.Inject();
 		SerializationUtil.StringToMonoBehaviour(_house, ref house);
+		// A settler saved at work goes on working; the work system has restored its task by now.
+		if (_activated) Activate();
 	}
 }

@@ -86,7 +86,7 @@ using Zenject;
 
     void RemoveOldMarkers () {
         foreach (var m in bordermarkers) {
-            if (m != null)
+            if (m != null && m.Meta () != null)
                 objectDestroyer.Destroy (m);
         };
         bordermarkers.Clear ();

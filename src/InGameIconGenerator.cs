@@ -176,6 +176,9 @@ public class InGameIconGenerator : MonoBehaviour
     void ExportImage(string name, Texture2D texture)
     {
         if (settings.Debug)
+        {
+            System.IO.Directory.CreateDirectory(pathLibrary.IconFileBase);
             System.IO.File.WriteAllBytes(System.IO.Path.Combine(pathLibrary.IconFileBase, name + ".png"), texture.EncodeToPNG());
+        }
     }
 }

@@ -14,6 +14,7 @@ public class IslandMouseSelector : MonoBehaviour
     public Island island;
 
     [Inject] GlobalInfo globalInfo;
+    [Inject] ZenjectSceneLoader sceneLoader;
 
     void Update()
     {
@@ -69,6 +70,7 @@ public class IslandMouseSelector : MonoBehaviour
         campa.alpha = 1f;
         yield return null;
         
-        SceneManager.LoadSceneAsync(MainSceneName, LoadSceneMode.Single);
+        // The chosen island's map travels in globalInfo, bound into the main scene's container.
+        sceneLoader.LoadSceneAsync(MainSceneName, LoadSceneMode.Single, container => container.BindInstance(globalInfo));
     }
 }

@@ -8,7 +8,7 @@ using Voxels;
 
 [Bind(Bind.From.New,
     Bind.As.Single,
-    lazy: false)]
+    lazy: false, scene: Bind.SceneMain | Bind.SceneMenu | Bind.SceneTest)]
 public class MapSpawner
 {
     [Zenject.Inject]

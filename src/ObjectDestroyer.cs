@@ -107,5 +107,7 @@ public class ObjectDestroyer
         {
             Destroy(o);
         }
+        // Reservations and blocks held by or on the destroyed objects go with them.
+        ReservedResources.Clear();
     }
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using Zenject;
 using System.Collections.Generic;
 
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, 9)]
 public class OutlineManager : MonoBehaviour {
 
     private GameObject CurrentSelectionArrow;

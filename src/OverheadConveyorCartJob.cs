@@ -185,7 +185,8 @@ public class OverheadConveyorCartJob : ISerializationCallbackReceiver
     {
         // The reservation is restored on load, and names are looked up again in GoDict once
         // objects have been recreated.
-        this.Reserve(item);
+        if (item != null)
+            this.Reserve(item);
         pathToPickup = _pathToPickup.Select<string, GraphNode<OverheadConveyorCC>>(e => MetaRepository.GoDict.SafeGetByKey(e).GetComponent<OverheadConveyorCC>()).ToList();
         pathToTarget = _pathToTarget.Select<string, GraphNode<OverheadConveyorCC>>(e => MetaRepository.GoDict.SafeGetByKey(e).GetComponent<OverheadConveyorCC>()).ToList();
     }

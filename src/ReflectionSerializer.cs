@@ -181,12 +181,11 @@ public static class ReflectionSerializer {
         var fieldsToSerialize = GetFieldsToSerialize(o);
         foreach (var f in fieldsToSerialize) {
             // SingleOrDefault throws if two modules both apply to a field, so Applicable
-            // conditions must not overlap. A field that no module handles is also an error.
+            // conditions must not overlap. A field that no module handles is left to its owner,
+            // as in Deserialize.
             var serializingModule = GetModules().SingleOrDefault(m => m.Applicable(f));
             if (serializingModule != null)
                 serializingModule.Serialize(f, o);
-            else
-                throw new Exception($"No serialization module found for type {f.Key.FieldType} {f.Key.Name}");
         }
     }
 

@@ -162,7 +162,7 @@ public class SaveScreenController : ModalPanel, IPageSelectionClient
     /// <summary>
     /// The typed name is passed both as part of the path and as the save description.
     /// </summary>
-    void Save()
+    public void Save()
     {
         saver.Save(this.pathLibrary.Directory + "/" + this.ifFilename.text + saver.extension, 
                    this.ifFilename.text);

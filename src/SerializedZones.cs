@@ -62,7 +62,7 @@ public class SerializedZones
 					Debug.LogError("Duplicate tile " + tile);
 				}
 
-				zc.AddTiles(new Tile[] {tile});
+				zc.AddTiles(new Tile[] {tile}, false);
 			}
 
 			zc.requireUpdate = true;

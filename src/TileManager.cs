@@ -10,7 +10,7 @@ using ConcurrentCollections;
 
 [Bind(Bind.From.New,
     Bind.As.Single,
-    lazy: false)]
+    lazy: false, scene: Bind.SceneMain | Bind.SceneMenu | Bind.SceneTest)]
 public class TileManager
 {
     public TileRow[] tiles;

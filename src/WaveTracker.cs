@@ -6,7 +6,7 @@ using Zenject;
 
 [Bind(Bind.From.New,
     Bind.As.Single,
-    lazy: false)]
+    lazy: false, scene: Bind.SceneMain | Bind.SceneMenu | Bind.SceneTest)]
 public class WaveTracker
 {
     List<WaveInfo> wavesLeft = new List<WaveInfo>();

@@ -26,7 +26,7 @@ public class WorldMapInfoPanel : MonoBehaviour
 
 			uiRepo.Title(currentPanel).UIText(i.name);
 
-			var all = i.modifiers.Select(m => (ModifierInfo)m);
+			var all = i.modifiers.OfType<ModifierInfo>();
 			// First throws if the island lacks a TerrainType or MapSize modifier.
 			uiRepo.Label(currentPanel).UIText($"{localization.Get(all.First(m => m.Group == "TerrainType").Description)}, {localization.Get(all.First(m => m.Group == "MapSize").Description)}");
 			uiRepo.HR(currentPanel);

@@ -1,19 +1,79 @@
-// Stand-in for the Unity player: registers the scenes' builders, loads the first scene and runs the frame loop headless.
+// Stand-in for the Unity player: registers the scenes' builders, loads the first scene and runs the frame loop headless,
+// with the keyboard and mouse read as lines from a file or standard input.
 using System;
 using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 public static class Program
 {
+    static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
     public static int Main(string[] args)
     {
         string scene = args.Length > 0 ? args[0] : Scenes.MainMenu;
-        float seconds = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : 10f;
+        float seconds = args.Length > 1 ? float.Parse(args[1], Inv) : 30f;
+        TextReader input = args.Length > 2 ? File.OpenText(args[2]) : Console.IsInputRedirected ? Console.In : null;
         Scenes.Register();
         SceneManager.LoadScene(scene);
-        EngineHost.RunSeconds(seconds);
-        Console.WriteLine($"Player: stopped after {Time.time:F1} s of game time, frame {Time.frameCount}.");
+        float end = Time.unscaledTime + seconds, waitUntil = 0;
+        bool loading = false;
+        while (!EngineHost.QuitRequested && Time.unscaledTime < end - 1e-4f)
+        {
+            if (input != null && Time.unscaledTime >= waitUntil - 1e-4f)
+            {
+                string line = input.ReadLine();
+                if (line == null) input = null;
+                else waitUntil = Apply(line.Trim());
+            }
+            EngineHost.Step();
+            bool now = Scenes.Loading != null && Scenes.Loading.gameObject.activeInHierarchy;
+            if (loading && !now && Scenes.Loading != null) Console.WriteLine($"Player: loading screen closed at {Time.unscaledTime:F1} s.");
+            loading = now;
+        }
+        Console.WriteLine($"Player: stopped after {Time.unscaledTime:F1} s of game time, frame {Time.frameCount}{(EngineHost.QuitRequested ? ", Application.Quit" : "")}.");
         return 0;
+    }
+
+    // Applies one input line before the next frame; returns the game time until which the next line waits.
+    static float Apply(string line)
+    {
+        var w = line.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0 || w[0].StartsWith("#")) return 0;
+        string arg = w.Length > 1 ? w[1].Trim() : "";
+        Console.WriteLine("Player input: " + line);
+        switch (w[0])
+        {
+            case "key": EngineHost.PressButton(arg); break;
+            case "mouse":
+                var xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, Inv)).ToArray();
+                EngineHost.SetMousePosition(new Vector3(xy[0], xy[1], 0));
+                break;
+            case "down": EngineHost.SetMouseButton(int.Parse(arg, Inv), true); break;
+            case "up": EngineHost.SetMouseButton(int.Parse(arg, Inv), false); break;
+            case "wait": return Time.unscaledTime + float.Parse(arg, Inv);
+            case "click":
+                var target = Find(arg);
+                if (target == null) Console.WriteLine($"Player: no active UI element named '{arg}'.");
+                else if (!UIHost.Click(target)) Console.WriteLine($"Player: '{arg}' did not take the click.");
+                break;
+            default: Console.WriteLine("Player: unknown input line: " + line); break;
+        }
+        return 0;
+    }
+
+    // The active GameObject with that name; else (the game builds many buttons in code, all alike) the active button whose
+    // label, rich-text tags removed, begins with it.
+    static GameObject Find(string name)
+    {
+        var all = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToList();
+        return all.FirstOrDefault(g => g.name == name)
+            ?? all.FirstOrDefault(g => g.GetComponent<WelmeraButton>() != null
+                && g.GetComponentsInChildren<TextMeshProUGUI>().Any(t => Regex.Replace(t.text ?? "", "<[^>]*>", "").StartsWith(name)));
     }
 }

@@ -49,7 +49,9 @@ namespace UnityEngine.TestTools
                 var routine = Invoke(context) as IEnumerator;
                 if (routine != null)
                 {
-                    EngineHost.StartCoroutine(Drive(routine, state));
+                    // Unity's runner yields a frame after each [SetUp] method, so the body runs inside a later frame: after the
+                    // Start of what SetUp created, and what it destroys before its first yield is gone at the end of that frame.
+                    EngineHost.StartCoroutine(Drive(routine, state, (Test.Parent as Test)?.SetUpMethods?.Length ?? 0));
                     float start = Time.time;
                     for (int frames = 0; !state.Done && state.Exception == null && LogWatch.Error == null; frames++)
                     {
@@ -82,8 +84,9 @@ namespace UnityEngine.TestTools
 
         class RunState { public bool Done, Cancelled; public Exception Exception; }
 
-        static IEnumerator Drive(IEnumerator root, RunState state)
+        static IEnumerator Drive(IEnumerator root, RunState state, int setUps)
         {
+            for (; setUps > 0; setUps--) yield return null;
             var stack = new Stack<IEnumerator>();
             stack.Push(root);
             while (stack.Count > 0 && !state.Cancelled)

@@ -23,7 +23,7 @@ namespace UnityEngine
         static readonly Dictionary<int, WeakReference<Object>> s_Ids = new Dictionary<int, WeakReference<Object>>();
         static int s_IdPrune = 1024;
         static readonly List<GameObject> s_Objects = new List<GameObject>();
-        static readonly List<Component> s_PendingStart = new List<Component>(), s_Updaters = new List<Component>(), s_Fixed = new List<Component>();
+        static readonly List<Component> s_PendingStart = new List<Component>(), s_Updaters = new List<Component>(), s_Fixed = new List<Component>(), s_Cameras = new List<Component>();
         static readonly List<Object> s_PendingDestroy = new List<Object>();
         static readonly HashSet<Object> s_Queued = new HashSet<Object>(ReferenceEqualityComparer.Instance);
         static bool s_Dirty;
@@ -49,6 +49,7 @@ namespace UnityEngine
                 Run(s_Updaters, m => m.Update);
                 Raise(Updating);
                 Scheduler.Resume(false);
+                Render();
                 Scheduler.Resume(true);
                 Raise(FrameEnded);
                 ProcessDestroys();
@@ -69,7 +70,7 @@ namespace UnityEngine
         {
             foreach (var g in s_Objects.Where(g => g.m_Transform.m_Parent == null).ToArray()) DestroyNow(g);
             Resources.Reset();
-            s_Objects.Clear(); s_PendingStart.Clear(); s_Updaters.Clear(); s_Fixed.Clear(); s_PendingDestroy.Clear(); s_Queued.Clear();
+            s_Objects.Clear(); s_PendingStart.Clear(); s_Updaters.Clear(); s_Fixed.Clear(); s_Cameras.Clear(); s_PendingDestroy.Clear(); s_Queued.Clear();
             Scheduler.Reset();
             SceneManager.Reset();
             Time.Reset(); Input.Reset(); Random.InitState(0);
@@ -108,6 +109,16 @@ namespace UnityEngine
             if (m.Start != null || m.Update != null || m.FixedUpdate != null) s_PendingStart.Add(c); else c.m_Started = true;
             if (m.Update != null) s_Updaters.Add(c);
             if (m.FixedUpdate != null) s_Fixed.Add(c);
+            if (c is Camera) s_Cameras.Add(c);
+        }
+
+        // Rendering draws nothing; each enabled camera's GameObject gets OnPostRender on its enabled MonoBehaviours.
+        static void Render()
+        {
+            foreach (var cam in s_Cameras.ToArray())
+                if (!cam.m_Destroyed && cam.IsEnabled && cam.m_GameObject.activeInHierarchy)
+                    foreach (var c in cam.m_GameObject.m_Components.ToArray())
+                        if (c is MonoBehaviour && c.m_Msgs?.OnPostRender != null && !c.m_Destroyed && c.IsEnabled) Send(c.m_Msgs.OnPostRender, c);
         }
 
         // ---- messages ----
@@ -256,6 +267,7 @@ namespace UnityEngine
             s_Objects.RemoveAll(g => g.m_Destroyed);
             s_Updaters.RemoveAll(c => c.m_Destroyed);
             s_Fixed.RemoveAll(c => c.m_Destroyed);
+            s_Cameras.RemoveAll(c => c.m_Destroyed);
             s_PendingStart.RemoveAll(c => c.m_Destroyed);
         }
     }
@@ -263,7 +275,7 @@ namespace UnityEngine
     // Message methods found by name on the type chain (private too, most-derived first), cached per type as delegates.
     internal sealed class Messages
     {
-        public Action<object> Awake, OnEnable, Start, Update, FixedUpdate, OnDisable, OnDestroy;
+        public Action<object> Awake, OnEnable, Start, Update, FixedUpdate, OnDisable, OnDestroy, OnPostRender;
         static readonly Dictionary<Type, Messages> s_Cache = new Dictionary<Type, Messages>();
         static readonly HashSet<Type> s_Stop = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject), typeof(Transform), typeof(object) };
 
@@ -275,7 +287,7 @@ namespace UnityEngine
                 m = new Messages
                 {
                     Awake = Find(t, "Awake"), OnEnable = Find(t, "OnEnable"), Start = Find(t, "Start"), Update = Find(t, "Update"),
-                    FixedUpdate = Find(t, "FixedUpdate"), OnDisable = Find(t, "OnDisable"), OnDestroy = Find(t, "OnDestroy")
+                    FixedUpdate = Find(t, "FixedUpdate"), OnDisable = Find(t, "OnDisable"), OnDestroy = Find(t, "OnDestroy"), OnPostRender = Find(t, "OnPostRender")
                 };
                 return s_Cache[t] = m;
             }
