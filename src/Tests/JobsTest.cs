@@ -115,6 +115,33 @@ namespace Tests
 		}
 
 		[UnityTest]
+		public IEnumerator DragWithTheMiddleButtonMovesTheCamera()
+		{
+			var drag = Container.Resolve<DragProcessor>();
+			// The test scene's camera controller is a plain scene object: it gets its target here.
+			var camera = Object.FindObjectOfType<CameraController>();
+			Container.Inject(camera);
+			Vector3 start = new Vector3(4, 0, 4), near = new Vector3(4.1f, 0, 4), far = new Vector3(6, 0, 4);
+			Rect rect = default;
+			Tile hover = tileManager.Get(4, 4);
+			EngineHost.SetMouseButton(2, true);
+			yield return null;
+			var before = camera.position;
+			drag.Process(ref start, ref rect, ref hover);
+			// Under the minimum distance the camera stays.
+			drag.Process(ref near, ref rect, ref hover);
+			Assert.That(!drag.cameradraggingInProgress && camera.position == before);
+			drag.Process(ref far, ref rect, ref hover);
+			Assert.That(drag.cameradraggingInProgress);
+			Assert.IsApproximately(camera.position, before + (start - far), 0.001f);
+
+			EngineHost.SetMouseButton(2, false);
+			yield return null;
+			drag.Process(ref far, ref rect, ref hover);
+			Assert.That(!drag.cameradraggingInProgress);
+		}
+
+		[UnityTest]
 		public IEnumerator WorkshopInheritsRecipes()
 		{
 			var well = objectTypeRepo.Get("Well").CI<ManualWorkshopInfo>();
