@@ -7,7 +7,7 @@ public class AutomaticWorkshopCC : AbstractWorkshopCC
 {
 	private const float BoxOpenCloseDelay = 0.15f;
 
-	public Recipe job;
+	[System.NonSerialized] public Recipe job;
 
 	[Inject] private RecipieUtil recipieUtil;
 

@@ -54,7 +54,7 @@ public class BehavioursLogistics
 			logisticsJobSegment.reserved = true;
 			// The steps must stay in this order: walk to the item, pick it up, walk to the target,
 			// then drop it there.
-			return taskPool.Spawn().Init(gotoPool.Spawn().Init(logisticsJobSegment.job.item), pickupPool.Spawn().Init(logisticsJobSegment.job.item), gotoPool.Spawn().Init(logisticsJobSegment.targettile), dropPool.Spawn().Init(logisticsJobSegment.targettile, logisticsJobSegment.job.item));
+			return taskPool.Spawn().Init(gotoPool.Spawn().Init(logisticsJobSegment.job.item), pickupPool.Spawn().Init(logisticsJobSegment.job.item), gotoPool.Spawn().Init(logisticsJobSegment.targettile), dropPool.Spawn().Init(logisticsJobSegment.targettile, logisticsJobSegment.job.item, null, true));
 		}
 		return null;
 	}

@@ -180,9 +180,9 @@ public partial class InserterCC : BuildingCC<InserterInfo>, ISerializationCallba
         // ReSharper disable once LoopCanBeConvertedToQuery
         foreach (var t in OutputTile.stuffOnTile.Select(s => s.GetComponent<AutomaticWorkshopCC>()))
         {
-            if (t != null && t.InputTiles.Contains(OutputTile))
+            if (t != null)
             {
-                return true;
+                return t.InputTiles.Contains(OutputTile);
             }
         }
 

@@ -49,7 +49,6 @@ namespace Actions {
         }
 
         public void Finish(ActorCC actor) {
-            finishedtasks.ForEach(ft => ft?.Finish(actor));
             actions.ForEach(ft => ft?.Finish(actor));
         }
         public void BlockResources() {
@@ -61,6 +60,7 @@ namespace Actions {
         /// on the nearest free solid unreserved tile within 30.
         /// </summary>
         public void Abort(ActorCC actor) {
+            if (aborted) return;
             this.aborted = true;
             this.Finish(actor);
             this.BlockResources();

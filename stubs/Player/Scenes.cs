@@ -170,12 +170,69 @@ public static class Scenes
         save.pageSelectionController = Pages(save.gameObject);
         Button(save.gameObject, "SaveGame", save.Save);
         Button(save.gameObject, "LoadGame", save.Load);
+        var settings = Panel<SettingsScreenController>(canvas, "SettingsScreen");
+        settings.mainPanel = UI("MainPanel", settings.gameObject, true);
         var game = Add<GameController>(canvas, "GameMenu", false);
         Button(game.gameObject, "Save", save.ActivatePanel);
+        Button(game.gameObject, "Settings", settings.ActivatePanel);
         Button(game.gameObject, "MainMenu", game.GoToMainMenu);
         Button(game.gameObject, "QuitGame", game.QuitGame);
-        Button(canvas, "Menu", game.ActivatePanel, "Menu");
+
+        // The modal panels, closed, and the HUD buttons that open them or pick a tool action (InputManager.SetAction).
+        var build = BuildPanel<BuildPanel>(canvas, "BuildPanel");
+        Add<DebugPanelShower>(null, "DebugPanelShower").PanelDebug = BuildPanel<DebugBuildPanel>(canvas, "DebugBuildPanel");
+        var settlers = Panel<SettlerManagementScreen>(canvas, "SettlerScreen");
+        settlers.SettlerPanel = UI("SettlerPanel", settlers.gameObject, true);
+        settlers.pageSelectionController = Pages(settlers.gameObject);
+        var tools = Panel<ToolManagementScreen>(canvas, "ToolScreen");
+        tools.MainPanel = UI("MainPanel", tools.gameObject, true);
+        tools.PageSelectionController = Pages(tools.gameObject);
+        tools.ToolTemplate = UI("ToolTemplate", prefabs, true);
+        Button(UI("ButtonPanel", tools.ToolTemplate, true), "ButtonDeconstruct", null);
+        Add<TextMeshProUGUI>(UI("TitleGroup", tools.ToolTemplate, true), "Title");
+        Add<RawImage>(tools.ToolTemplate, "ItemImage");
+        var inventory = Panel<InventoryTrackerScreen>(canvas, "InventoryScreen");
+        inventory.ChartPanel = UI("ChartPanel", inventory.gameObject, true, typeof(ChartAndGraph.GraphChart));
+        inventory.TypeSelectionPanel = UI("TypeSelectionPanel", inventory.gameObject, true);
+        var log = Panel<MessageLogController>(canvas, "MessageLogScreen");
+        log.mainPanel = UI("MainPanel", log.gameObject, true);
+        log.prefab = messages.prefab;
+        log.pageSelectionController = Pages(log.gameObject);
+        var tree = Panel<ProductionTreeWindowCC>(canvas, "ProductionTreeWindow");
+        var rally = Add<RallyControlUI>(canvas, "RallyPanel"); // open: its NonLazy Init fills the container with buttons
+        rally.container = UI("Container", rally.gameObject, true);
+        var hud = UI("HUD", canvas, true);
+        build.BuildMenuButton = Button(hud, "Build", build.ActivatePanel, "Build");
+        Button(hud, "Menu", game.ActivatePanel, "Menu");
+        foreach (var (id, action) in new[] { ("Mine", "DoMine"), ("Farm", "DoFarm"), ("Grove", "DoGrove"), ("Stockpile", "DoStockpile"),
+            ("ClearZone", "DoRemoveZone"), ("CancelOrder", "DoCancelOrder"), ("Load", "DoLoad") })
+            Button(hud, id, null, id).BroadcastMessageOnClick = action;
+        Button(hud, "Rally", rally.ActivatePanel, "Rally");
+        // The track layer is the container's own (DoDebugBuild gets it too), so the button reaches it through the container.
+        Button(hud, "Track", () => installer.GetComponent<SceneContext>().Container.Resolve<TrackLayer>().ActivatePanel(), "Track")
+            .gameObject.AddComponent<TrackLayerActivator>();
+        Button(hud, "ProductionTree", tree.ActivatePanel, "ProductionTree");
+        Button(hud, "SettlerMenu", settlers.ActivatePanel, "SettlerMenu");
+        Button(hud, "ToolMenu", tools.ActivatePanel, "ToolMenu");
+        Button(hud, "InventoryMenu", inventory.ActivatePanel, "InventoryMenu");
+        Button(hud, "MessageLog", log.ActivatePanel, "MessageLog");
+
+        Add<DoFollow>(null, "DoFollow");
+        Add<ScreenPositionManager>(null, "ScreenPositionManager");
+        var ambience = Add<AmbienceInitialiser>(null, "Ambience");
+        ambience.ambienceCenterPrefab = Obj("AmbienceCenter", prefabs, true, typeof(AudioSource));
+        ambience.ambienceCoastPrefab = Obj("AmbienceCoast", prefabs, true, typeof(AudioSource));
         RunContext(installer);
+    }
+
+    static T Panel<T>(GameObject canvas, string name) where T : ModalPanel => Add<T>(canvas, name, false);
+
+    static T BuildPanel<T>(GameObject canvas, string name) where T : BuildPanel
+    {
+        var p = Panel<T>(canvas, name);
+        p.categoryContainer = UI("Categories", p.gameObject, true);
+        p.buttonContainer = UI("Buttons", p.gameObject, true);
+        return p;
     }
 
     static void BuildWorldMap()

@@ -222,7 +222,9 @@ namespace UnityEngine
                 {
                     if (!(tok is JArray a)) continue;
                     var arr = System.Array.CreateInstance(f.Type, a.Count);
-                    for (int i = 0; i < a.Count; i++) arr.SetValue(ReadElement(f, a[i]), i);
+                    // Elements present before are overwritten in place, as Unity does; the rest are new.
+                    var old = f.Kind == Kind.Obj ? f.Info.GetValue(o) as IList : null;
+                    for (int i = 0; i < a.Count; i++) arr.SetValue(ReadElement(f, a[i], old != null && i < old.Count ? old[i] : null), i);
                     if (f.Array) f.Info.SetValue(o, arr);
                     else
                     {
@@ -241,9 +243,9 @@ namespace UnityEngine
             return o;
         }
 
-        static object ReadElement(Field f, JToken tok)
+        static object ReadElement(Field f, JToken tok, object existing)
         {
-            if (f.Kind == Kind.Obj) return tok is JObject jo ? ReadObject(jo, Create(f.Type), f.Type) : Create(f.Type);
+            if (f.Kind == Kind.Obj) return tok is JObject jo ? ReadObject(jo, existing?.GetType() == f.Type ? existing : Create(f.Type), f.Type) : Create(f.Type);
             if (TryScalar(f, tok, out object v)) return v;
             return f.Kind == Kind.Str ? "" : f.Type.IsValueType ? Activator.CreateInstance(f.Type) : null;
         }
