@@ -106,7 +106,10 @@ public static class Program
         foreach (var go in UnityEngine.Object.FindObjectsOfType<ClaimCC>())
             Console.WriteLine($"PROBE claim {go.name} at {go.transform.position}");
         foreach (var z in UnityEngine.Object.FindObjectsOfType<ZoneCC>())
-            Console.WriteLine($"PROBE zone {z.name} {z.GetType().Name}");
+            Console.WriteLine($"PROBE zone {z.name} {z.GetType().Name} tiles {z.tiles.Count} stuff {string.Join(",", z.tiles.SelectMany(t => t.stuffOnTile).Select(g => g.name))}");
+        Console.WriteLine($"PROBE miningjobs {UnityEngine.Object.FindObjectsOfType<MiningJobCC>().Length}: {string.Join(",", UnityEngine.Object.FindObjectsOfType<MiningJobCC>().Select(m => m.name + m.transform.position))}");
+        foreach (var a in Faction.Player.All.Take(6))
+            Console.WriteLine($"PROBE task {a.name} {a.transform.position} {a.workSystem?.currentTask?.name} {a.workSystem?.task?.GetType().Name}");
         foreach (var c in UnityEngine.Object.FindObjectsOfType<ConstructionJobCC>())
             Console.WriteLine($"PROBE construction {c.name} at {c.transform.position}");
         Console.WriteLine("PROBE buttons " + string.Join(",", UnityEngine.Object.FindObjectsOfType<WelmeraButton>().Where(b => b.GetComponentInParent<BuildPanel>() != null).Select(b => b.name + "[" + string.Join("/", b.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text)) + "|" + string.Join("/", b.GetComponentsInChildren<UnityEngine.UI.RawImage>().Select(r => r.texture?.name)) + "]")));

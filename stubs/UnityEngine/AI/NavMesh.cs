@@ -129,6 +129,24 @@ namespace UnityEngine.AI
             return r;
         }
 
+        static readonly System.Collections.Generic.List<NavMeshAgent> active = new System.Collections.Generic.List<NavMeshAgent>();
+        void OnEnable() => active.Add(this);
+        void OnDisable() => active.Remove(this);
+
+        // Agents don't walk through each other: a step that ends within both radii of another agent, and nearer to it than
+        // before, is not taken.
+        bool Blocked(Vector3 from, Vector3 to)
+        {
+            foreach (var a in active)
+            {
+                if (a == this) continue;
+                Vector3 q = a.transform.position, dt = to - q, df = from - q;
+                float r = radius + a.radius, d2 = dt.x * dt.x + dt.z * dt.z;
+                if (d2 < r * r && d2 < df.x * df.x + df.z * df.z) return true;
+            }
+            return false;
+        }
+
         void Update()
         {
             float dt = Time.deltaTime;
@@ -143,7 +161,7 @@ namespace UnityEngine.AI
                 if (m <= budget) { p = corners[next++]; budget -= m; }
                 else { p += d * (budget / m); budget = 0f; }
             }
-            tr.position = p + Vector3.up * baseOffset;
+            if (!Blocked(start, p + Vector3.up * baseOffset)) tr.position = p + Vector3.up * baseOffset;
             velocity = (tr.position - start) / dt;
             var flat = new Vector3(velocity.x, 0f, velocity.z);
             if (updateRotation && flat.sqrMagnitude > 1e-8f)
