@@ -10,7 +10,7 @@ namespace Tests
 {
 	/// <summary>
 	/// Jobs whose code was missing or never started: herding, belt loading, border markers, the
-	/// interval signals, sound, drag selection and inherited workshop recipes.
+	/// interval signals, sound, camera and selection drags, the tower's fire rate and inherited workshop recipes.
 	/// </summary>
 	public class JobsTest : AbstractMapBasedTest
 	{
