@@ -34,11 +34,17 @@ public class PlantCC : WorldObjectController<PlantInfo>
     /// </summary>
     public bool IsGrown { get => growth == 1; }
 
+    public override void Init(PlantInfo _type)
+    {
+        base.Init(_type);
+        // Lifted by one voxel of a twelfth of a unit so it sits on top of the soil; once, when
+        // created, so a loaded plant keeps its saved position.
+        this.gameObject.transform.localPosition += Vector3.up * 1f / 12f;
+    }
+
     void Start()
     {
         voxelModel.SetBuildProgress(growth);
-        // Lifted by one voxel of a twelfth of a unit so it sits on top of the soil.
-        this.gameObject.transform.localPosition += Vector3.up * 1f / 12f;
         StartCoroutine(GrowthProcess());
     }
 

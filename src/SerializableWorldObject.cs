@@ -86,7 +86,6 @@ public class SerializableWorldObject
 		metaRepository.Register(go, objectTypeRepo.Get(type), faction != null ? faction.ToFaction() : (Faction?)null);
 
 		go.Meta().givenname = givenname;
-		go.Meta().mineableContentLeft = mineableContentLeft;
 		go.Meta().prefabNum = prefabNum;
 
 		// The tile is looked up again because the position changed after the first lookup.
@@ -106,6 +105,9 @@ public class SerializableWorldObject
 
     public GameObject DeserializeComponents()
 	{
+		// Set once every object exists: creating another (Iron) may add content to this one (its
+		// Soil), and the saved list already holds it.
+		go.Meta().mineableContentLeft = mineableContentLeft;
 		foreach (var component in components)
 		{
 			diContainer.Inject(component);
