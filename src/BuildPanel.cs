@@ -118,6 +118,8 @@ public class BuildPanel : ModalPanel {
   }
 
   void UpdateBuildButtons () {
+    // A hidden panel (the build and debug panels share the category signal) rebuilds on OnEnable.
+    if (!gameObject.activeInHierarchy) return;
     buttonContainer.ClearChildren();
     var typesInMenu = types().Where(t => t.Category() == selectedCategory).OrderBy(t=>t.localizedName);
 

@@ -54,8 +54,8 @@ namespace Tests
 			yield return CreateBonfire();
 			var markers = MetaRepository.Dict.Keys.Where(go => go.Meta().type.name == "BorderMarker").ToList();
 			Assert.That(markers.Count > 0);
-			// Markers stand on owned tiles at the border.
-			Assert.That(markers.All(m => tileManager.Get(m).faction == Faction.Player));
+			// Markers stand on owned tiles at the border, and leave them free to build on.
+			Assert.That(markers.All(m => tileManager.Get(m).faction == Faction.Player && tileManager.Get(m).stuffOnTile.Count == 0));
 			Assert.That(tileManager.Get(1, 1).faction == Faction.Player && tileManager.Get(9, 9).faction == null);
 		}
 
