@@ -104,15 +104,7 @@ public class BehavioursLogistics
 		{
 			return null;
 		}
-		bool tileValid(Tile t)
-		{
-			if (actor.CanAccess(t))
-			{
-				return Tile.IsWalkable(t);
-			}
-			return false;
-		}
-		Tile tile = tileManager.NearestTileWhere(instance.gameObject, tileValid, 30) ?? tileManager.NearestTileWhere(instance.gameObject, Tile.IsWalkable, 30);
+		Tile tile = TileNearShip(actor, instance);
 		if (tile == null)
 		{
 			return null;
@@ -164,21 +156,7 @@ public class BehavioursLogistics
 			// as a tile is found.
 			foreach (ItemStorage item in cargoHold.ItemsMarkedForUnload())
 			{
-				bool tileValid(Tile t)
-				{
-					if (actor.CanAccess(t))
-					{
-						return Tile.IsWalkable(t);
-					}
-					return false;
-				}
-				// Prefers a walkable tile within 30 of the ship that the actor can access. Failing
-				// that, any walkable tile is used, even one outside the actor's access.
-				Tile tile = tileManager.NearestTileWhere(instance.gameObject, tileValid, 30);
-				if (tile == null)
-				{
-					tile = tileManager.NearestTileWhere(instance.gameObject, Tile.IsWalkable, 30);
-				}
+				Tile tile = TileNearShip(actor, instance);
 				if (!(tile == null))
 				{
 					return taskPool.Spawn().Init(gotoPool.Spawn().Init(tile, true, 1f, false), unloadPool.Spawn().Init(instance, objectTypeRepo.Get(item.type)));
@@ -186,5 +164,27 @@ public class BehavioursLogistics
 			}
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// Prefers a walkable tile within 30 of the ship that the actor can access. Failing that, any
+	/// walkable tile is used, even one outside the actor's access.
+	/// </summary>
+	private Tile TileNearShip(ActorCC actor, ShipCC ship)
+	{
+		bool tileValid(Tile t)
+		{
+			if (actor.CanAccess(t))
+			{
+				return Tile.IsWalkable(t);
+			}
+			return false;
+		}
+		Tile tile = tileManager.NearestTileWhere(ship.gameObject, tileValid, 30);
+		if (tile == null)
+		{
+			tile = tileManager.NearestTileWhere(ship.gameObject, Tile.IsWalkable, 30);
+		}
+		return tile;
 	}
 }
