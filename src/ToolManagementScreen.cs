@@ -59,6 +59,8 @@ public class ToolManagementScreen : ModalPanel, IPageSelectionClient
         this.PageSelectionController.Register(this);
     }
 
+    public override void UpdateUI() => ShowPage(this.PageSelectionController.CurrentPage);
+
     public void Activate()
     {
         gameObject.SetActive(true);

@@ -96,13 +96,20 @@ public static class Scenes
         return ls;
     }
 
-    static PageSelectionController Pages(GameObject parent)
+    static PageSelectionController Pages(GameObject parent, string name = "PageSelection", string prefix = "Page")
     {
-        var p = Add<PageSelectionController>(parent, "PageSelection");
-        p.LeftButton = Button(p.gameObject, "PageLeft", null);
-        p.RightButton = Button(p.gameObject, "PageRight", null);
-        p.Text = Add<TextMeshProUGUI>(p.gameObject, "PageText");
+        var p = Add<PageSelectionController>(parent, name);
+        p.LeftButton = Button(p.gameObject, prefix + "Left", null);
+        p.RightButton = Button(p.gameObject, prefix + "Right", null);
+        p.Text = Add<TextMeshProUGUI>(p.gameObject, prefix + "Text");
         return p;
+    }
+
+    static Button UIButton(GameObject parent, string name, Action onClick)
+    {
+        var b = Add<Button>(parent, name);
+        if (onClick != null) b.onClick.AddListener(() => onClick());
+        return b;
     }
 
     static void BuildMainMenu()
@@ -119,6 +126,20 @@ public static class Scenes
         Button(menu.gameObject, "Skirmish", menu.StartMap);
         Button(menu.gameObject, "Tutorial", menu.StartTutorial);
         Button(menu.gameObject, "Quit", menu.Quit);
+        Button(menu.gameObject, "Website", null).gameObject.AddComponent<WebLinkOpener>().URL = "https://example.com/";
+        // The legacy new-game dialog, closed behind its fade panel; its own button opens it.
+        var fade = UI("NewGameFade", canvas, false);
+        var dialog = Add<DoNewGame>(canvas, "NewGameDialog", false);
+        dialog.fadepanel = fade;
+        dialog.sizes = new[] { 32, 48 };
+        dialog.size = 32;
+        dialog.sizebuttons = new[] { UIButton(dialog.gameObject, "Size32", null), UIButton(dialog.gameObject, "Size48", null) };
+        UIButton(dialog.gameObject, "NewGameGenerate", dialog.Generate);
+        UIButton(dialog.gameObject, "NewGameCancel", dialog.Cancel);
+        Button(menu.gameObject, "NewGame", dialog.OpenDialog);
+        // The patch notes, paged by the PageSelectionController beside them.
+        var notes = Pages(canvas, "Patchnotes", "Patchnotes");
+        notes.gameObject.AddComponent<VersionInfoDisplay>().patchnoteDisplay = Add<TextMeshProUGUI>(notes.gameObject, "PatchnotesDisplay");
         var skirmish = Add<SkirmishSettingsScreen>(canvas, "SkirmishSettings", false);
         skirmish.PanelPresets = UI("PanelPresets", skirmish.gameObject, true);
         skirmish.PanelModifiers = UI("PanelModifiers", skirmish.gameObject, true);
@@ -177,6 +198,7 @@ public static class Scenes
         Button(game.gameObject, "Settings", settings.ActivatePanel);
         Button(game.gameObject, "MainMenu", game.GoToMainMenu);
         Button(game.gameObject, "QuitGame", game.QuitGame);
+        Button(game.gameObject, "BugReport", game.BugReport);
 
         // The modal panels, closed, and the HUD buttons that open them or pick a tool action (InputManager.SetAction).
         var build = BuildPanel<BuildPanel>(canvas, "BuildPanel");
@@ -216,6 +238,16 @@ public static class Scenes
         Button(hud, "ToolMenu", tools.ActivatePanel, "ToolMenu");
         Button(hud, "InventoryMenu", inventory.ActivatePanel, "InventoryMenu");
         Button(hud, "MessageLog", log.ActivatePanel, "MessageLog");
+        foreach (var speed in new[] { 0, 1, 2, 3 })
+            Button(hud, "Speed" + speed, null).gameObject.AddComponent<GameSpeedController>().speed = speed;
+        foreach (var mode in new[] { WarningController.WarningMode.Food, WarningController.WarningMode.Drink, WarningController.WarningMode.Housing })
+        {
+            var warning = Add<TextMeshProUGUI>(hud, "Warning" + mode).gameObject.AddComponent<WarningController>();
+            warning.mode = mode;
+            warning.colorNormal = Color.white;
+        }
+        sun.timeDisplay = Add<TextMeshProUGUI>(hud, "Clock");
+        Add<TextMeshProUGUI>(hud, "FPS").gameObject.AddComponent<FPSDisplay>();
 
         Add<DoFollow>(null, "DoFollow");
         Add<ScreenPositionManager>(null, "ScreenPositionManager");
@@ -246,10 +278,12 @@ public static class Scenes
         UI("Fade", canvas, true, typeof(CanvasGroup)).GetComponent<CanvasGroup>().alpha = 0;
         Add<WorldMapInfoPanel>(canvas, "InfoPanel");
         Add<WorldMapScreenController>(null, "WorldMapScreen");
+        var cargo = Add<WorldMapCargoPanel>(canvas, "CargoPanel");
+        Button(canvas, "Cargo", cargo.Initialise);
         var prefabs = Obj("Prefabs", null, false);
         var island = Obj("Island", prefabs, true, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(IslandMouseSelector));
         island.GetComponent<IslandMouseSelector>().spotlight = Add<Light>(island, "Spotlight");
-        island.GetComponent<BoxCollider>().size = new Vector3(2, 0.2f, 2);
+        island.GetComponent<BoxCollider>().size = new Vector3(1, 0.2f, 1); // the island's own square, scaled by its radius
         var map = Obj("WorldMap", null, true, typeof(MeshFilter), typeof(MeshRenderer), typeof(WorldMapGenerator), typeof(SpawnPointGenerator), typeof(MapBackgroundGenerator));
         var bg = map.GetComponent<MapBackgroundGenerator>();
         bg.islandPrefab = island;

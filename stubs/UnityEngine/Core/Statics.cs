@@ -107,7 +107,7 @@ namespace UnityEngine
         }
         public static string version => "1.0";
         public static void Quit() => EngineHost.QuitRequested = true;
-        public static void OpenURL(string url) { }
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
     }
 
     public enum KeyCode { None = 0, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306 }
