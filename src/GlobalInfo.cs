@@ -16,7 +16,7 @@ public class GlobalInfo
     /// <summary>
     /// Comma-separated "count*TypeName" entries for the starting cargo.
     /// </summary>
-    private string defaultLoadout = "5*Log,3*HarvestedBerries,3*WaterBucket,5*MinedRock,1*WoodHammer,1*WoodShovel,1*WoodPickaxe";
+    private string defaultLoadout = "5*Log,3*HarvestedBerries,3*WaterBucket,5*MinedRock,1*WoodHammer,1*WoodShovel,1*WoodPickaxe,1*WoodSword";
     
     public SerializableRepresentationOfGameState DeserializeGameState()
     {
