@@ -29,10 +29,14 @@ public class WallCC : WorldObjectController<WallInfo>
 
     [System.NonSerialized] public bool updateRequired = true;
 
+    void Start()
+    {
+        // Walls added or removed anywhere set the flag again, so a wall re-checks its neighbours.
+        wallCollection.ObserveCountChanged().Subscribe(_ => updateRequired = true).AddTo(this);
+    }
+
     public void FixedUpdate()
     {
-        // Set the flag again whenever walls are added or removed nearby; otherwise connectors stay
-        // as they were after the first pass.
         if (updateRequired)
         {
             // Offset (1, 0) is the right-hand neighbour tile; only the right and forward sides are
