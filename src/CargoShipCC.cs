@@ -139,6 +139,7 @@ public class CargoShipCC : WorldObjectController<CargoShipInfo>, ISerializationC
     }
 
     void LeaveMap() {
+        harbour.currentShip = null;
         objectDestroyer.Destroy(gameObject);
     }
 

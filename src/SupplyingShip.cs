@@ -78,7 +78,7 @@ public class SupplyingShip {
             cargoShip.Load(type);
         }
         cargoShip.harbour = harbour;
-        // The harbour is not released here, so it stays taken by this ship.
+        // The harbour stays taken by this ship until its cargo ship leaves the map.
         shipState = ShipState.ApproachingHarbor;
     }
 
