@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: registers the scenes' builders, loads the first scene and runs the frame loop headless,
 // with the keyboard and mouse read as lines from a file or standard input.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -50,6 +51,9 @@ public static class Program
         switch (w[0])
         {
             case "key": EngineHost.PressButton(arg); break;
+            case "hold": EngineHost.HoldButton(arg, true); break;
+            case "release": EngineHost.HoldButton(arg, false); break;
+            case "wheel": EngineHost.ScrollWheel(float.Parse(arg, Inv)); break;
             case "mouse":
                 var xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, Inv)).ToArray();
                 EngineHost.SetMousePosition(new Vector3(xy[0], xy[1], 0));
@@ -58,8 +62,11 @@ public static class Program
             case "up": EngineHost.SetMouseButton(int.Parse(arg, Inv), false); break;
             case "wait": return Time.unscaledTime + float.Parse(arg, Inv);
             case "click":
-                var target = Find(arg);
-                if (target == null) Console.WriteLine($"Player: no active UI element named '{arg}'.");
+                var m = Regex.Match(arg, @"^(.+?)\s+(\d+)$");
+                int nth = m.Success ? int.Parse(m.Groups[2].Value, Inv) : 1;
+                if (m.Success) arg = m.Groups[1].Value;
+                var target = Find(arg).ElementAtOrDefault(nth - 1);
+                if (target == null) Console.WriteLine($"Player: no active UI element named '{arg}'{(nth > 1 ? $" (number {nth})" : "")}.");
                 else if (!UIHost.Click(target)) Console.WriteLine($"Player: '{arg}' did not take the click.");
                 break;
             default: Console.WriteLine("Player: unknown input line: " + line); break;
@@ -67,16 +74,19 @@ public static class Program
         return 0;
     }
 
-    // The shown GameObject with that name; else (the game builds many buttons in code, all alike) the shown button whose
-    // label, rich-text tags removed, begins with it; else the shown button with the icon of that name. Shown: not scaled to
-    // zero (as hidden info panels are) and its nearest GraphicRaycaster enabled.
-    static GameObject Find(string name)
+    // The shown GameObjects with that name; else (the game builds many buttons in code, all alike) the shown buttons whose
+    // label, rich-text tags removed, begins with it; else the shown buttons with the icon of that name. Shown: not scaled to
+    // zero (as hidden info panels are) and its nearest GraphicRaycaster enabled. In hierarchy order: roots as created,
+    // then depth-first in sibling order.
+    static List<GameObject> Find(string name)
     {
-        var all = UnityEngine.Object.FindObjectsOfType<RectTransform>().Select(t => t.gameObject).Where(Shown).ToList();
+        var all = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+            .SelectMany(t => t.GetComponentsInChildren<RectTransform>()).Select(t => t.gameObject).Where(Shown).ToList();
         var buttons = all.Where(g => g.GetComponent<WelmeraButton>() != null).ToList();
-        return all.FirstOrDefault(g => g.name == name)
-            ?? buttons.FirstOrDefault(g => g.GetComponentsInChildren<TextMeshProUGUI>().Any(t => Regex.Replace(t.text ?? "", "<[^>]*>", "").StartsWith(name)))
-            ?? buttons.FirstOrDefault(g => g.GetComponentsInChildren<UnityEngine.UI.RawImage>().Any(i => string.Equals(i.texture?.name, name, StringComparison.OrdinalIgnoreCase)));
+        var found = all.Where(g => g.name == name).ToList();
+        if (found.Count == 0) found = buttons.Where(g => g.GetComponentsInChildren<TextMeshProUGUI>().Any(t => Regex.Replace(t.text ?? "", "<[^>]*>", "").StartsWith(name))).ToList();
+        if (found.Count == 0) found = buttons.Where(g => g.GetComponentsInChildren<UnityEngine.UI.RawImage>().Any(i => string.Equals(i.texture?.name, name, StringComparison.OrdinalIgnoreCase))).ToList();
+        return found;
     }
 
     static bool Shown(GameObject g)

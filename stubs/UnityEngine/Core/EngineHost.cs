@@ -23,7 +23,7 @@ namespace UnityEngine
         static readonly Dictionary<int, WeakReference<Object>> s_Ids = new Dictionary<int, WeakReference<Object>>();
         static int s_IdPrune = 1024;
         static readonly List<GameObject> s_Objects = new List<GameObject>();
-        static readonly List<Component> s_PendingStart = new List<Component>(), s_Updaters = new List<Component>(), s_Fixed = new List<Component>(), s_Cameras = new List<Component>();
+        static readonly List<Component> s_PendingStart = new List<Component>(), s_Updaters = new List<Component>(), s_Gui = new List<Component>(), s_Fixed = new List<Component>(), s_Cameras = new List<Component>();
         static readonly List<Object> s_PendingDestroy = new List<Object>();
         static readonly HashSet<Object> s_Queued = new HashSet<Object>(ReferenceEqualityComparer.Instance);
         static bool s_Dirty;
@@ -50,6 +50,7 @@ namespace UnityEngine
                 Raise(Updating);
                 Scheduler.Resume(false);
                 Render();
+                Run(s_Gui, m => m.OnGUI);
                 Scheduler.Resume(true);
                 Raise(FrameEnded);
                 ProcessDestroys();
@@ -70,7 +71,7 @@ namespace UnityEngine
         {
             foreach (var g in s_Objects.Where(g => g.m_Transform.m_Parent == null).ToArray()) DestroyNow(g);
             Resources.Reset();
-            s_Objects.Clear(); s_PendingStart.Clear(); s_Updaters.Clear(); s_Fixed.Clear(); s_Cameras.Clear(); s_PendingDestroy.Clear(); s_Queued.Clear();
+            s_Objects.Clear(); s_PendingStart.Clear(); s_Updaters.Clear(); s_Gui.Clear(); s_Fixed.Clear(); s_Cameras.Clear(); s_PendingDestroy.Clear(); s_Queued.Clear();
             Scheduler.Reset();
             SceneManager.Reset();
             Time.Reset(); Input.Reset(); Random.InitState(0);
@@ -86,6 +87,10 @@ namespace UnityEngine
             s_Ids.TryGetValue(id, out var w) && w.TryGetTarget(out var o) && !o.m_Destroyed ? o : null;
 
         public static void PressButton(string nameOrKeyCode) => Input.s_Pending.Add(nameOrKeyCode);
+        /// <summary>Holds a key or button down from the next frame until it is released (down false).</summary>
+        public static void HoldButton(string nameOrKeyCode, bool down) => Input.s_KeyEvents.Add((nameOrKeyCode, down));
+        /// <summary>The "Mouse ScrollWheel" axis reads delta for the next frame.</summary>
+        public static void ScrollWheel(float delta) => Input.s_Wheel = delta;
         public static void SetMousePosition(Vector3 screenPos) => Input.s_Mouse = screenPos;
         public static void SetMouseButton(int button, bool down) => Input.s_MouseEvents.Add((button, down));
         public static void SetAxis(string axis, float value) => Input.s_Axes[axis] = value;
@@ -108,6 +113,7 @@ namespace UnityEngine
             var m = c.m_Msgs = Messages.For(c.GetType());
             if (m.Start != null || m.Update != null || m.FixedUpdate != null) s_PendingStart.Add(c); else c.m_Started = true;
             if (m.Update != null) s_Updaters.Add(c);
+            if (m.OnGUI != null && c is MonoBehaviour) s_Gui.Add(c);
             if (m.FixedUpdate != null) s_Fixed.Add(c);
             if (c is Camera) s_Cameras.Add(c);
         }
@@ -266,6 +272,7 @@ namespace UnityEngine
             s_Dirty = false;
             s_Objects.RemoveAll(g => g.m_Destroyed);
             s_Updaters.RemoveAll(c => c.m_Destroyed);
+            s_Gui.RemoveAll(c => c.m_Destroyed);
             s_Fixed.RemoveAll(c => c.m_Destroyed);
             s_Cameras.RemoveAll(c => c.m_Destroyed);
             s_PendingStart.RemoveAll(c => c.m_Destroyed);
@@ -275,7 +282,7 @@ namespace UnityEngine
     // Message methods found by name on the type chain (private too, most-derived first), cached per type as delegates.
     internal sealed class Messages
     {
-        public Action<object> Awake, OnEnable, Start, Update, FixedUpdate, OnDisable, OnDestroy, OnPostRender;
+        public Action<object> Awake, OnEnable, Start, Update, FixedUpdate, OnDisable, OnDestroy, OnPostRender, OnGUI;
         static readonly Dictionary<Type, Messages> s_Cache = new Dictionary<Type, Messages>();
         static readonly HashSet<Type> s_Stop = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject), typeof(Transform), typeof(object) };
 
@@ -287,7 +294,7 @@ namespace UnityEngine
                 m = new Messages
                 {
                     Awake = Find(t, "Awake"), OnEnable = Find(t, "OnEnable"), Start = Find(t, "Start"), Update = Find(t, "Update"),
-                    FixedUpdate = Find(t, "FixedUpdate"), OnDisable = Find(t, "OnDisable"), OnDestroy = Find(t, "OnDestroy"), OnPostRender = Find(t, "OnPostRender")
+                    FixedUpdate = Find(t, "FixedUpdate"), OnDisable = Find(t, "OnDisable"), OnDestroy = Find(t, "OnDestroy"), OnPostRender = Find(t, "OnPostRender"), OnGUI = Find(t, "OnGUI")
                 };
                 return s_Cache[t] = m;
             }

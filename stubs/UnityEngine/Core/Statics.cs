@@ -116,25 +116,33 @@ namespace UnityEngine
     public class Input
     {
         internal static readonly HashSet<string> s_Pending = new HashSet<string>();
-        static readonly HashSet<string> s_Down = new HashSet<string>();
+        internal static readonly List<(string name, bool down)> s_KeyEvents = new List<(string, bool)>();
+        static readonly HashSet<string> s_Down = new HashSet<string>(), s_KeysHeld = new HashSet<string>();
+        internal static float s_Wheel;
         internal static Vector3 s_Mouse;
         internal static readonly List<(int button, bool down)> s_MouseEvents = new List<(int, bool)>();
         static readonly HashSet<int> s_Held = new HashSet<int>(), s_MDown = new HashSet<int>(), s_MUp = new HashSet<int>();
         internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition => s_Mouse;
-        public static bool GetButton(string buttonName) => buttonName != null && s_Down.Contains(buttonName);
-        public static bool GetButtonDown(string buttonName) => GetButton(buttonName);
-        public static bool GetKey(KeyCode key) => s_Down.Contains(key.ToString());
+        public static bool GetButton(string buttonName) => buttonName != null && (s_Down.Contains(buttonName) || s_KeysHeld.Contains(buttonName));
+        public static bool GetButtonDown(string buttonName) => buttonName != null && s_Down.Contains(buttonName);
+        public static bool GetKey(KeyCode key) => GetButton(key.ToString());
         public static bool GetMouseButton(int button) => s_Held.Contains(button);
         public static bool GetMouseButtonDown(int button) => s_MDown.Contains(button);
         public static bool GetMouseButtonUp(int button) => s_MUp.Contains(button);
-        public static float GetAxis(string axisName) => axisName != null && s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
+        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" && s_Wheel != 0 ? s_Wheel
+            : axisName != null && s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
         public static bool anyKeyDown => s_Down.Count > 0 || s_MDown.Count > 0;
 
         internal static void BeginFrame()
         {
             s_Down.UnionWith(s_Pending); s_Pending.Clear();
+            // A held key is down on its first frame only and stays held until released.
+            foreach (var (name, down) in s_KeyEvents)
+                if (!down) s_KeysHeld.Remove(name);
+                else if (s_KeysHeld.Add(name)) s_Down.Add(name);
+            s_KeyEvents.Clear();
             var seen = new HashSet<int>();
             for (int i = 0; i < s_MouseEvents.Count; i++)
             {
@@ -145,8 +153,8 @@ namespace UnityEngine
                 else if (!down && s_Held.Remove(b)) s_MUp.Add(b);
             }
         }
-        internal static void EndFrame() { s_Down.Clear(); s_MDown.Clear(); s_MUp.Clear(); }
-        internal static void Reset() { EndFrame(); s_Pending.Clear(); s_MouseEvents.Clear(); s_Held.Clear(); s_Axes.Clear(); s_Mouse = Vector3.zero; }
+        internal static void EndFrame() { s_Down.Clear(); s_MDown.Clear(); s_MUp.Clear(); s_Wheel = 0; }
+        internal static void Reset() { EndFrame(); s_Pending.Clear(); s_KeyEvents.Clear(); s_KeysHeld.Clear(); s_MouseEvents.Clear(); s_Held.Clear(); s_Axes.Clear(); s_Mouse = Vector3.zero; }
     }
 
     public class Screen
