@@ -50,7 +50,7 @@ namespace UnityEngine
                 Raise(Updating);
                 Scheduler.Resume(false);
                 Render();
-                Run(s_Gui, m => m.OnGUI);
+                Run(s_Gui, m => m.OnGUI); // after rendering, as in Unity; GUI draws nothing
                 Scheduler.Resume(true);
                 Raise(FrameEnded);
                 ProcessDestroys();
