@@ -145,14 +145,15 @@ public class ActorCC : WorldObjectController<ActorInfo>, IArrowCreator, ISeriali
 	}
 
 	/// <summary>
-	/// StopAllCoroutines also stops NeedUpdater and any running task generator; only the generator
-	/// is restarted here, with true.
+	/// StopAllCoroutines also stops NeedUpdater and any running task generator; both are restarted
+	/// here, the generator with true.
 	/// </summary>
 	public void ResetWorkSystem() {
 		// Sets preventsleep to 10 before the work system is aborted and restarted.
 		needCollection.preventsleep = 10;
 		workSystem.Abort();
 		StopAllCoroutines();
+		StartCoroutine(NeedUpdater());
 		StartCoroutine(workSystem.TaskGeneratorLoop(true));
 	}
 

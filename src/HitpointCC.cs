@@ -83,7 +83,7 @@ public class HitpointCC: WorldObjectController<HitpointInfo> {
 
     public void Die () {
         Debug.Log ($"{gameObject.Meta ()?.givenname??gameObject.name} died.");
-        particleEvent.Fire ("DeathParticleSystem",null);
+        particleEvent.Fire ("DeathParticleSystem",gameObject);
         var actorCC = GetComponent<ActorCC> ();
         // Actors only die once: after the DeathController is added and this component is
         // destroyed, the branch cannot run again.

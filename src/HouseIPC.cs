@@ -36,8 +36,9 @@ public class HouseIPC : AbstractIPC
 
 	void InhabitantToggle(int i)
 	{
-		// Removes the clicked inhabitant; an index past the end removes nothing, and the signal
-		// refreshes the grid either way.
+		// Removes the clicked inhabitant, who is then homeless; an index past the end removes
+		// nothing, and the signal refreshes the grid either way.
+		if (house != null && house.inhabitants.SafeGetByIndex(i) != null) house.inhabitants[i].house = null;
 		if (house != null) house.inhabitants.SafeRemove(i); // it is an "or nothing" ^^
 		houseInhabitantsChanged.Fire();
 	}

@@ -56,6 +56,8 @@ public class InventoryTrackerScreen: ModalPanel
     /// </summary>
     private void UpdateTypeSelection()
     {
+        // A hidden panel rebuilds in UpdateUI when it opens.
+        if (!gameObject.activeInHierarchy) return;
         ExtGameObject.ClearChildren(TypeSelectionPanel);
         foreach (ObjectType t in inventoryTracker.trackedTypes)
         {

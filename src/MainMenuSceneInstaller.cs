@@ -17,8 +17,6 @@ public class MainMenuSceneInstaller : MonoInstaller<MainMenuSceneInstaller>
         GeneralDependencies.GeneralBindings(this.Container, Bind.SceneMenu);
 
         BindMap();
-
-        Container.Bind<ParticleSpawner>().FromNewComponentOnNewGameObject().WithGameObjectName("Particle Systems").AsSingle().NonLazy();
     }
 
     void BindMap()

@@ -2,7 +2,7 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.NewComponentOnNewGameObject)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false)]
 public class ParticleSpawner : MonoBehaviour {
 
 

@@ -75,7 +75,7 @@ public class SkirmishSettings
 
     internal void RandomizeSeed()
     {
-        MapSeed = new System.Random().Next();
+        MapSeed = new System.Random().Next(100000);
         settingsChanged.Fire();
     }
 }

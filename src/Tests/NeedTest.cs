@@ -318,6 +318,35 @@ namespace Tests {
 		}
 
 		[UnityTest]
+		public IEnumerator EvictedActorIsHomeless() {
+			yield return CreateBonfire();
+			yield return SetupSettlerAndNavmesh();
+			objectFactory.Create("House", 5, 5);
+			housingneed.fulfillment = 0;
+			yield return WaitForTaskGeneration(Lef);
+			yield return WaitForTaskCompletion<MoveIntoHouse>(Lef, 10.0f);
+			Assert.That(Lef.house != null);
+			// Evicts through the house panel: its first button follows, the next is slot 0.
+			var ipc = Container.InstantiateComponent<HouseIPC>(new GameObject("HouseIPC"));
+			ipc.Initialize(houseCollection[0]);
+			ipc.UpdateUI();
+			ipc.GetComponentsInChildren<WelmeraButton>()[1].onClicked.Invoke();
+			Object.Destroy(ipc.gameObject);
+			Assert.That(houseCollection[0].inhabitants.Count == 0);
+			Assert.That(Lef.house == null);
+		}
+
+		[UnityTest]
+		public IEnumerator NeedsFallAfterMoveOrder() {
+			yield return SetupSettlerAndNavmesh();
+			Lef.ManualGotoCommand(Tile55);
+			var food = foodneed.fulfillment;
+			// The move order restarts the work system; the needs must keep ticking.
+			yield return new WaitForSeconds(2.5f);
+			Assert.That(foodneed.fulfillment < food);
+		}
+
+		[UnityTest]
 		public IEnumerator ActorSocializes() {
 			yield return CreateBonfire();
 			yield return SetupSettlerAndNavmesh();
