@@ -134,7 +134,7 @@ using Zenject;
 		// it onto the tile.
 		carrying.SetParent(gameObjectManager.GetParentFor(carrying), true);
 		carrying.transform.SetPositionAndRotation(new Vector3(t.x, t.type.ChildHeight, t.y), Quaternion.identity);
-		particleEvent.Fire("DropParticleSystem", null);
+		particleEvent.Fire("DropParticleSystem", carrying);
 		t.ProcessDrop(carrying, null);
 		carrying.SetActive(true);
 		this.Free(carrying);
