@@ -38,7 +38,8 @@ public class HouseIPC : AbstractIPC
 	{
 		// Removes the clicked inhabitant, who is then homeless; an index past the end removes
 		// nothing, and the signal refreshes the grid either way.
-		if (house != null && house.inhabitants.SafeGetByIndex(i) != null) house.inhabitants[i].house = null;
+		var evicted = house?.inhabitants.SafeGetByIndex(i);
+		if (evicted != null) evicted.house = null;
 		if (house != null) house.inhabitants.SafeRemove(i); // it is an "or nothing" ^^
 		houseInhabitantsChanged.Fire();
 	}

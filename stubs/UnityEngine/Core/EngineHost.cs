@@ -90,10 +90,9 @@ namespace UnityEngine
         /// <summary>Holds a key or button down from the next frame until it is released (down false).</summary>
         public static void HoldButton(string nameOrKeyCode, bool down) => Input.s_KeyEvents.Add((nameOrKeyCode, down));
         /// <summary>The "Mouse ScrollWheel" axis reads delta for the next frame.</summary>
-        public static void ScrollWheel(float delta) => Input.s_Wheel = delta;
+        public static void ScrollWheel(float delta) => Input.s_Axes["Mouse ScrollWheel"] = delta;
         public static void SetMousePosition(Vector3 screenPos) => Input.s_Mouse = screenPos;
         public static void SetMouseButton(int button, bool down) => Input.s_MouseEvents.Add((button, down));
-        public static void SetAxis(string axis, float value) => Input.s_Axes[axis] = value;
 
         // ---- registry ----
         internal static void Register(Object o)

@@ -118,7 +118,6 @@ namespace UnityEngine
         internal static readonly HashSet<string> s_Pending = new HashSet<string>();
         internal static readonly List<(string name, bool down)> s_KeyEvents = new List<(string, bool)>();
         static readonly HashSet<string> s_Down = new HashSet<string>(), s_KeysHeld = new HashSet<string>();
-        internal static float s_Wheel;
         internal static Vector3 s_Mouse;
         internal static readonly List<(int button, bool down)> s_MouseEvents = new List<(int, bool)>();
         static readonly HashSet<int> s_Held = new HashSet<int>(), s_MDown = new HashSet<int>(), s_MUp = new HashSet<int>();
@@ -131,8 +130,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => s_Held.Contains(button);
         public static bool GetMouseButtonDown(int button) => s_MDown.Contains(button);
         public static bool GetMouseButtonUp(int button) => s_MUp.Contains(button);
-        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" && s_Wheel != 0 ? s_Wheel
-            : axisName != null && s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
+        public static float GetAxis(string axisName) => axisName != null && s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
         public static bool anyKeyDown => s_Down.Count > 0 || s_MDown.Count > 0;
 
         internal static void BeginFrame()
@@ -153,8 +151,8 @@ namespace UnityEngine
                 else if (!down && s_Held.Remove(b)) s_MUp.Add(b);
             }
         }
-        internal static void EndFrame() { s_Down.Clear(); s_MDown.Clear(); s_MUp.Clear(); s_Wheel = 0; }
-        internal static void Reset() { EndFrame(); s_Pending.Clear(); s_KeyEvents.Clear(); s_KeysHeld.Clear(); s_MouseEvents.Clear(); s_Held.Clear(); s_Axes.Clear(); s_Mouse = Vector3.zero; }
+        internal static void EndFrame() { s_Down.Clear(); s_MDown.Clear(); s_MUp.Clear(); s_Axes.Clear(); }
+        internal static void Reset() { EndFrame(); s_Pending.Clear(); s_KeyEvents.Clear(); s_KeysHeld.Clear(); s_MouseEvents.Clear(); s_Held.Clear(); s_Mouse = Vector3.zero; }
     }
 
     public class Screen
