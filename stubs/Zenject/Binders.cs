@@ -45,25 +45,14 @@ namespace Zenject
         public ArgConditionCopyNonLazyBinder AsTransient() { Info.Scope = BindScope.Transient; return this; }
     }
 
-    public class TransformScopeArgConditionCopyNonLazyBinder : ScopeArgConditionCopyNonLazyBinder
-    {
-        internal TransformScopeArgConditionCopyNonLazyBinder(BindInfo info) : base(info) { }
-    }
-
-    public class NameTransformScopeArgConditionCopyNonLazyBinder : TransformScopeArgConditionCopyNonLazyBinder
-    {
-        internal NameTransformScopeArgConditionCopyNonLazyBinder(BindInfo info) : base(info) { }
-        public TransformScopeArgConditionCopyNonLazyBinder WithGameObjectName(string gameObjectName) { Info.GameObjectName = gameObjectName; return this; }
-    }
-
     /// <summary>The From... choices shared by the generic and non-generic binders; with none, the binding is FromNew.</summary>
     public class FromBinder : ScopeArgConditionCopyNonLazyBinder
     {
         internal FromBinder(BindInfo info) : base(info) { }
 
         public ScopeArgConditionCopyNonLazyBinder FromNew() { Info.From = FromKind.New; return this; }
-        public NameTransformScopeArgConditionCopyNonLazyBinder FromNewComponentOnNewGameObject() { Info.From = FromKind.NewComponentOnNewGameObject; return new NameTransformScopeArgConditionCopyNonLazyBinder(Info); }
-        public NameTransformScopeArgConditionCopyNonLazyBinder FromComponentInNewPrefabResource(string resourcePath) { Info.From = FromKind.PrefabResource; Info.Resource = resourcePath; return new NameTransformScopeArgConditionCopyNonLazyBinder(Info); }
+        public ScopeArgConditionCopyNonLazyBinder FromNewComponentOnNewGameObject() { Info.From = FromKind.NewComponentOnNewGameObject; return this; }
+        public ScopeArgConditionCopyNonLazyBinder FromComponentInNewPrefabResource(string resourcePath) { Info.From = FromKind.PrefabResource; Info.Resource = resourcePath; return this; }
         public ScopeArgConditionCopyNonLazyBinder FromScriptableObjectResource(string resourcePath) { Info.From = FromKind.ScriptableObjectResource; Info.Resource = resourcePath; return this; }
     }
 

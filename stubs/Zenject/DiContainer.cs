@@ -23,7 +23,7 @@ namespace Zenject
         public BindScope Scope;
         public Func<InjectContext, object> Method;
         public object Key;
-        public string Resource, GameObjectName;
+        public string Resource;
         public object[] Arguments;
         public BindingCondition Condition;
         public bool NonLazy;
@@ -167,7 +167,7 @@ namespace Zenject
                 }
                 case FromKind.NewComponentOnNewGameObject:
                 {
-                    var go = new GameObject(b.GameObjectName ?? b.Concrete.Name);
+                    var go = new GameObject(b.Concrete.Name);
                     go.SetActive(false);
                     var comp = go.AddComponent(b.Concrete);
                     finish = () => { Inject(comp, args); CheckArgs(b.Concrete, args); go.SetActive(true); };
