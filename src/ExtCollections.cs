@@ -12,13 +12,15 @@ public static class ExtCollections
     public static T SmallestOrDefault<T>(this IEnumerable<T> list) where T : IComparable
     {
         T min = default(T);
+        bool any = false;
         foreach (T t in list)
         {
-            // Treats default(T) as "nothing picked yet", so the first item always wins; an empty
+            // The first item is the smallest so far, for value types too; an empty
             // sequence returns default. Only a CompareTo result of exactly -1 counts as smaller.
-            if (min == null || t.CompareTo(min) == -1)
+            if (!any || t.CompareTo(min) == -1)
             {
                 min = t;
+                any = true;
             }
         }
         return min;

@@ -49,5 +49,14 @@ namespace Tests
             yield break;
         }
 
+        // Spawn point sampling keeps the candidate whose nearest point is farthest, so the
+        // smallest of a list of squared distances must be found, not default 0.
+        [UnityTest]
+        public System.Collections.IEnumerator SmallestOfFloats()
+        {
+            Assert.IsEqual(new[] { 9f, 4f, 16f }.SmallestOrDefault(), 4f);
+            Assert.IsEqual(new float[0].SmallestOrDefault(), 0f);
+            yield break;
+        }
     }
 }

@@ -61,7 +61,7 @@ namespace Zenject
         }
     }
 
-    /// <summary>Loads a scene through SceneManager; extraBindings run on the container of the next SceneContext that runs, before its installers.</summary>
+    /// <summary>Loads a scene through SceneManager; each call's extraBindings run on the container of the first SceneContext that runs in the scene this call loads, before its installers.</summary>
     public class ZenjectSceneLoader
     {
         static Action<DiContainer> pending;
@@ -76,15 +76,9 @@ namespace Zenject
         internal static void Clear() => pending = null;
 
         public void LoadScene(string sceneName, LoadSceneMode loadMode = LoadSceneMode.Single, Action<DiContainer> extraBindings = null)
-        {
-            pending = extraBindings;
-            SceneManager.LoadScene(sceneName, loadMode);
-        }
+            => SceneManager.LoadScene(sceneName, loadMode, () => pending = extraBindings);
 
         public AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode loadMode = LoadSceneMode.Single, Action<DiContainer> extraBindings = null)
-        {
-            pending = extraBindings;
-            return SceneManager.LoadSceneAsync(sceneName, loadMode);
-        }
+            => SceneManager.LoadSceneAsync(sceneName, loadMode, () => pending = extraBindings);
     }
 }

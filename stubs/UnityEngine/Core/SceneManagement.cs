@@ -33,6 +33,7 @@ namespace UnityEngine.SceneManagement
         static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         static readonly List<SceneData> s_Loaded = new List<SceneData>();
         static readonly List<Action> s_Queue = new List<Action>();
+        static readonly Queue<Action> s_AsyncQueue = new Queue<Action>();
         static SceneData s_Active, s_Loading;
         internal static readonly SceneData Persistent = new SceneData { name = "DontDestroyOnLoad" };
         static SceneManager() => Reset();
@@ -43,21 +44,26 @@ namespace UnityEngine.SceneManagement
 
         // Outside a frame LoadScene runs at once; inside a frame (as Unity does) it takes effect at the end of that frame.
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            if (EngineHost.InStep) s_Queue.Add(() => Load(sceneName, mode, null)); else Load(sceneName, mode, null);
-        }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadScene(sceneName, mode, null);
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode, null);
+
+        // prepare runs just before this load builds its scene (the Zenject stand-in hands this load's extra bindings over there).
+        internal static void LoadScene(string sceneName, LoadSceneMode mode, Action prepare)
+        {
+            Action load = () => { prepare?.Invoke(); Load(sceneName, mode, null); };
+            if (EngineHost.InStep) s_Queue.Add(load); else load();
+        }
+        internal static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode, Action prepare)
         {
             var op = new AsyncOperation();
-            s_Queue.Add(() => Load(sceneName, mode, op));
+            s_AsyncQueue.Enqueue(() => { prepare?.Invoke(); Load(sceneName, mode, op); });
             return op;
         }
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             var op = new AsyncOperation();
-            s_Queue.Add(() => { Unload(scene.m_Data); op.isDone = true; });
+            s_AsyncQueue.Enqueue(() => { Unload(scene.m_Data); op.isDone = true; });
             return op;
         }
         public static Scene GetActiveScene() => new Scene(s_Active);
@@ -101,7 +107,15 @@ namespace UnityEngine.SceneManagement
             if (s_Active == d) { s_Active = s_Loaded.FirstOrDefault() ?? new SceneData { name = "Main" }; if (!s_Loaded.Contains(s_Active)) s_Loaded.Add(s_Active); }
         }
 
+        // As in Unity, asynchronous operations finish in order, one a frame, so a loaded scene's objects start
+        // before the next load replaces them.
         internal static void ProcessQueued()
+        {
+            RunQueue();
+            if (s_AsyncQueue.Count > 0) { s_AsyncQueue.Dequeue()(); RunQueue(); }
+        }
+
+        static void RunQueue()
         {
             while (s_Queue.Count > 0)
             {
@@ -113,7 +127,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void Reset()
         {
-            s_Queue.Clear(); s_Loaded.Clear(); s_Loading = null;
+            s_Queue.Clear(); s_AsyncQueue.Clear(); s_Loaded.Clear(); s_Loading = null;
             s_Active = new SceneData { name = "Main" };
             s_Loaded.Add(s_Active);
         }
