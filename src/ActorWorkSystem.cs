@@ -194,7 +194,8 @@ public class ActorWorkSystem : ISerializationCallbackReceiver
 
         // This call also creates a random level for a new group, so the lookup on taskgrouplevel
         // below cannot miss.
-        float stat = GetTaskGroupLevelBase(tg);
+        GetTaskGroupLevelBase(tg);
+        float stat = taskgrouplevel[tg];
 
         float needed = 3 + Mathf.Pow(2, Mathf.FloorToInt(stat));
         stat += amount * tg.ExperienceFactor / needed;

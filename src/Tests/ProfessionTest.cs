@@ -23,6 +23,18 @@ namespace Tests
         [Inject] TaskGroupRepo taskGroupRepo;
 
         [UnityTest]
+        public IEnumerator SettlerLevelsUp()
+        {
+            yield return SetupSettlerAndNavmesh();
+            var tg = taskGroupRepo.Get("Construction");
+            Lef.workSystem.taskgrouplevel[tg] = 1f;
+            // At level 1 a level needs 3 + 2^1 = 5 points, so two gains of 2.5 make level 2.
+            Lef.workSystem.AddTaskGroupLevelXP(tg, 2.5f / tg.ExperienceFactor);
+            Lef.workSystem.AddTaskGroupLevelXP(tg, 2.5f / tg.ExperienceFactor);
+            Assert.IsEqual(Lef.workSystem.GetTaskGroupLevelBase(tg), 2);
+        }
+
+        [UnityTest]
         public IEnumerator TamedPigMovesLogToStockpile()
         {
             yield return CreateBonfire();
