@@ -33,7 +33,7 @@ public class AmbienceInitialiser : MonoBehaviour
 
     // Volume is polled once a second, so a change to the setting can take up to a second to be
     // heard.
-    Observable.Interval(TimeSpan.FromSeconds(1)).Subscribe(l=>UpdateVolume());
+    Observable.Interval(TimeSpan.FromSeconds(1)).Subscribe(l=>UpdateVolume()).AddTo(this);
   }
 
   private AudioSource AddCoastAmbience(GameObject prefab, Vector3 pos)

@@ -15,7 +15,7 @@ public class AutoSaver : AbstractSaver {
 		// off, and no save happens before the world is finished.
 		Observable.Interval(TimeSpan.FromMinutes(5))
 			.Where(x => world.IsFinished)
-			.Where(x => settings.Autosave.value > 0 && x % settings.Autosave.value == 0).SubscribeVoid(Save);
+			.Where(x => settings.Autosave.value > 0 && x % settings.Autosave.value == 0).SubscribeVoid(Save).AddTo(world);
 	}
 
 	public void Save() {

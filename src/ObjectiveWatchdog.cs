@@ -41,9 +41,9 @@ public class ObjectiveWatchdog {
     private void Init()
     {
         // Both timers keep running but act only once the world is finished.
-        Observable.Interval(TimeSpan.FromSeconds(1)).Where(_ => worldController.IsFinished).SubscribeVoid(waveTracker.Update);
+        Observable.Interval(TimeSpan.FromSeconds(1)).Where(_ => worldController.IsFinished).SubscribeVoid(waveTracker.Update).AddTo(worldController);
         // Checks twice a second; at most one group starts per check.
-        Observable.Interval(TimeSpan.FromSeconds(0.5)).Where(_ => worldController.IsFinished).SubscribeVoid(CheckForStartableObjectiveGroup);
+        Observable.Interval(TimeSpan.FromSeconds(0.5)).Where(_ => worldController.IsFinished).SubscribeVoid(CheckForStartableObjectiveGroup).AddTo(worldController);
     }
 
     internal void StartDelay()
