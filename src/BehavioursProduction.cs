@@ -53,8 +53,9 @@ public class BehavioursProduction {
                 }
             }
             // One free tile within 10 of the site per ingredient, excluding the site's own tile;
-            // if fewer are found, freespaces[i] throws for the extra ingredients.
+            // if fewer are found, the next site is tried.
             var freespaces = tileManager.TilesAround(task.gameObject, 10).Where(tile => tile != tileManager.Get(task.gameObject) && tile.Available() && Tile.Free(tile)).Take(task.ingredients.Count).ToList();
+            if(freespaces.Count < task.ingredients.Count) continue;
             int i = 0;
             var t1 = taskPool.Spawn().Init();
             foreach (var ingredient in task.ingredients) {

@@ -32,6 +32,26 @@ namespace Tests
         /// Builds a bonfire from two logs and one mined rock, checking the job and its reservations
         /// after each save and load.
         /// </summary>
+        [UnityTest] public IEnumerator ConstructWithoutFreeTiles()
+        {
+            yield return CreateBonfire();
+            yield return SetupSettlerAndNavmesh();
+            Lef.workSystem.taskgrouppriority.AddReplace(taskGroupRepo.Get("Construction"), 1);
+            objectFactory.Create("Log", 1, 1);
+            objectFactory.Create("Log", 1, 2);
+            objectFactory.Create("MinedRock", 2, 2);
+            var bonfire = objectFactory.Create("Bonfire", 3, 3, null, 0, 0, -1, Faction.Player);
+            bonfire.Meta().SetFaction(Faction.Player);
+            Container.InstantiateComponent<ConstructionJobCC>(bonfire).Init(objectTypeRepo.Get("Bonfire").recipeInfo);
+            // All free tiles around the site but one are taken, so the three ingredients have
+            // room for one drop and the site is skipped.
+            var site = tileManager.Get(bonfire);
+            foreach (var tile in tileManager.TilesAround(bonfire, 10).Where(t => t != site && Tile.Free(t)).Skip(1).ToList())
+                objectFactory.Create("Rock", tile.x, tile.y);
+            yield return null;
+            Assert.IsNull(behavioursProduction.Construct(Lef));
+        }
+
         [UnityTest] public IEnumerator ConstructABonfireSeri()
         {
             yield return CreateBonfire();
