@@ -27,7 +27,7 @@ public class BirdCC : WorldObjectController<BirdInfo>
 
     /// <summary>
     /// Once the bird is within 20 units (the squared distance is under 400), a new target is picked
-    /// and it turns toward the old delta over 200 frames.
+    /// and it turns toward the current target over 200 frames.
     /// </summary>
     IEnumerator TargetGeneration()
     {
@@ -37,14 +37,15 @@ public class BirdCC : WorldObjectController<BirdInfo>
             if (delta.sqrMagnitude < 400)
             {
                 GenerateNewTarget();
+                delta = target - transform.position;
+            }
 
-                for (int i = 0; i < 200; i++)
-                {
-                    // Lerping by deltaTime turns the bird gradually rather than snapping it to the
-                    // new heading.
-                    transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(delta, Vector3.up), Time.deltaTime);
-                    yield return null;
-                }
+            for (int i = 0; i < 200; i++)
+            {
+                // Lerping by deltaTime turns the bird gradually rather than snapping it to the
+                // new heading.
+                transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(delta, Vector3.up), Time.deltaTime);
+                yield return null;
             }
 
             yield return Util.EverySecond;
