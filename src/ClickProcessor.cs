@@ -89,7 +89,7 @@ public class ClickProcessor {
                     arrowUpdateRequest.Fire();
                     return true;
                 }
-            } else {
+            } else if(hovertile != null) {
                 // Without a hovered object, the first station on the hovered tile is toggled; the
                 // loop returns after one.
                 foreach(OverheadConveyorCC oc2 in hovertile.stuffOnTile.Select(s => s.GetComponent<OverheadConveyorCC>()).NotNull().Where(s => s.type.Station)) {
