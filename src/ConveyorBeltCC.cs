@@ -56,10 +56,7 @@ public partial class ConveyorBeltCC : BuildingCC<ConveyorBeltInfo>, ISerializati
 
     internal void UnreserveNextPickup(InserterCC inserterCC)
     {
-        foreach (var ic in reservingInserters.ToList())
-        {
-            reservingInserters.Remove(ic);
-        }
+        reservingInserters.Remove(inserterCC);
     }
 
     void CheckConnections()
