@@ -51,9 +51,8 @@ public class DoNewGame : MonoBehaviour
 	public void Generate ()
 	{
 		Debug.Log ("Generate " + size);
+		// A single-mode load makes MainScene the active scene and unloads MainMenu when it takes effect.
 		SceneManager.LoadScene ("MainScene");
-		SceneManager.SetActiveScene (SceneManager.GetSceneByName ("MainScene"));
-		SceneManager.UnloadSceneAsync (SceneManager.GetSceneByName ("MainMenu"));
 
 		CloseDialog();
 	}
