@@ -62,11 +62,11 @@ public class ImageFiller : MonoBehaviour
 				newScale = (Screen.width/(rect.sizeDelta.x * canvas.scaleFactor));
 				}
 
-			// When both axes are short, the height ratio overwrites the width ratio. For example,
+			// When both axes are short, the larger of the two ratios is kept. For example,
 			// a 1000-wide rect on a 1920 screen at scale factor 1 gives 1.92.
 			if (rect.sizeDelta.y * canvas.scaleFactor < Screen.height)
 				{
-				newScale = (Screen.height/(rect.sizeDelta.y * canvas.scaleFactor));
+				newScale = Mathf.Max(newScale, Screen.height/(rect.sizeDelta.y * canvas.scaleFactor));
 				}
 			}
 		else
