@@ -31,7 +31,7 @@ public class GraphNetworkManager<T>
         {
             ret.AddRange(candidates);
 
-            candidates = candidates.NotNull().SelectMany(n => n.GetConnectedNodes()).Where(n => !ret.Contains(n)).ToList();
+            candidates = candidates.NotNull().SelectMany(n => n.GetConnectedNodes()).Where(n => !ret.Contains(n)).Distinct().ToList();
 
             if (candidates.Count() == 0)
             {
@@ -90,7 +90,7 @@ public class GraphNetworkManager<T>
 
         for (int distance = scores[to] - 1; distance >= 0; --distance)
         {
-            ret.Add(ret.Last().GetConnectedNodes().First(n => scores[n] == distance));
+            ret.Add(ret.Last().GetConnectedNodes().First(n => scores.ContainsKey(n) && scores[n] == distance));
         }
 
         ret.Reverse();

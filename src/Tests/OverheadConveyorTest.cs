@@ -139,6 +139,29 @@ namespace Tests
 		}
 
 		[UnityTest]
+		public IEnumerator PathTowardsStart() {
+			var n1 = objectFactory.Create("OverheadConveyorPath", 5, 2).GetComponent<OverheadConveyorCC>();
+			var n2 = objectFactory.Create("OverheadConveyorPath", 5, 3).GetComponent<OverheadConveyorCC>();
+			var n3 = objectFactory.Create("OverheadConveyorPath", 5, 4).GetComponent<OverheadConveyorCC>();
+			// (5,4), (5,5), (6,5) and (6,4) form a loop.
+			objectFactory.Create("OverheadConveyorPath", 5, 5);
+			objectFactory.Create("OverheadConveyorPath", 6, 5);
+			objectFactory.Create("OverheadConveyorPath", 6, 4);
+			yield return null;
+			yield return null;
+			yield return null;
+			yield return null;
+			yield return null;
+			// n2 also touches n1, which is farther from the start than the target.
+			var path = networkManager.GetPath(n3, n2);
+			Assert.IsNotNull(path, "path");
+			Assert.IsEqual(path.Count(), 2);
+			Assert.IsEqual(path.ElementAt(1), n2);
+			// Each piece of the loop is in the network once.
+			Assert.IsEqual(networkManager.GetNetwork(n1).Count(), 6);
+		}
+
+		[UnityTest]
 		public IEnumerator CartIsCreatedSeri() {
 
 			var c1 = objectFactory.Create("OverheadConveyorPath", 5, 2).GetComponent<OverheadConveyorCC>();
