@@ -73,9 +73,10 @@ public class HitpointCC: WorldObjectController<HitpointInfo> {
             damage.ToString());
         hitpoints -= damage;
         Debug.Log ($"{damage} damage dealt to {gameObject.name}, new hitpoints: {hitpoints}.");
-        // The dead check keeps an actor already killed from dying twice. GetComponent here expects
-        // an ActorCC to be present.
-        if (hitpoints <= 0 && !GetComponent<ActorCC>().dead) {
+        // The dead check keeps an actor already killed from dying twice. Objects without an
+        // ActorCC, such as spawner buildings, skip the dead check.
+        var actor = GetComponent<ActorCC>();
+        if (hitpoints <= 0 && (actor == null || !actor.dead)) {
             hitpoints = 0;
             Die ();
         }
