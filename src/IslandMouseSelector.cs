@@ -21,9 +21,9 @@ public class IslandMouseSelector : MonoBehaviour
         // Clicks on UI must not pick islands behind the panel.
         if (EventSystem.current.IsPointerOverGameObject()) return;
         
-        if (Camera.current != null)
+        if (Camera.main != null)
         {
-            Ray ray = Camera.current.ScreenPointToRay(Input.mousePosition);
+            Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             bool selectedThis = Physics.RaycastAll(ray, 1000f).Any(hit => hit.collider.gameObject == gameObject);
 
             // Panel updates fire only on hover enter and exit, not every frame.

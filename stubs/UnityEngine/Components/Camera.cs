@@ -27,7 +27,6 @@ namespace UnityEngine
                 return first;
             }
         }
-        public static Camera current => main;
 
         int PixelW => targetTexture != null ? targetTexture.width : Screen.width;
         int PixelH => targetTexture != null ? targetTexture.height : Screen.height;
