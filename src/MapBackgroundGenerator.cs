@@ -174,7 +174,7 @@ public class MapBackgroundGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// Arrows are not rebuilt here, so links from the previous layout stay on screen.
+    /// Arrows are rebuilt here too, so links follow the new layout.
     /// </summary>
     public void Shuffle()
     {
@@ -182,6 +182,7 @@ public class MapBackgroundGenerator : MonoBehaviour
         UpdateTexture();
         UpdateNames();
         UpdateIslands();
+        UpdateArrows();
         MeshRenderer rend = gameObject.GetComponent<MeshRenderer>();
         if (rend)
         {
