@@ -71,9 +71,9 @@ public class MetaInfo
         this._name = _name;
         this.type = _type;
         this.faction = _faction;
-        // Int Range excludes the max, so the last prefab variant is never picked, and a type with
+        // Int Range excludes the max, so passing Count lets every prefab variant be picked, and a type with
         // a single prefab set always gets 0.
-        prefabNum = UnityEngine.Random.Range(0, type.modelInfo.Prefabs.Count - 1);
+        prefabNum = UnityEngine.Random.Range(0, type.modelInfo.Prefabs.Count);
         return this;
     }
 
