@@ -96,7 +96,7 @@ public class ObjectMeshCombiner : MonoBehaviour
 			// first. Grouping is greedy, so the result depends on child order.
 			MeshFilter[] batch = allMeshes.Where(m => (m.transform.position - start.transform.position).sqrMagnitude < maxdist2)
 				.OrderBy(m => (m.transform.position - start.transform.position).sqrMagnitude)
-				.Append(start).ToArray();
+				.ToArray();
 			combineBatches.Add(batch);
 			allMeshes.RemoveAll(batch);
 		}
