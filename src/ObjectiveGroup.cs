@@ -96,7 +96,7 @@ public class ObjectiveUpdater : MonoBehaviour {
 		// SampleFrame(1) caps refreshes at one per frame however many events arrive.
 		objective.ObserveEvents().SampleFrame(1).SubscribeVoid(() => {
 			ExecuteUpdate();
-		});
+		}).AddTo(this);
 		// Dims the text once the objective is done.
 		objective.done.Where(done => done).Subscribe((done) => {
 			this.text.color = new Color(1, 1, 1, 0.5f);
