@@ -90,8 +90,9 @@ public class OverheadConveyorCartCC : BuildingCC<OverheadConveyorCartInfo>, ISer
         }
         else
         {
-            // With no job the cart stops moving horizontally. verticalVelocity is left as it was.
+            // With no job the cart stops moving, both horizontally and vertically.
             velocity = Vector3.zero;
+            verticalVelocity = 0;
         }
 
         height += verticalVelocity * Time.deltaTime;
@@ -119,9 +120,13 @@ public class OverheadConveyorCartCC : BuildingCC<OverheadConveyorCartInfo>, ISer
         // Created through the container so the job gets its network manager injected before Init
         // asks it for paths.
         job = diContainer.Instantiate<OverheadConveyorCartJob>();
-        // Reserved before Init, so the item stays reserved even when Init ends the job at once.
+        // Reserved before Init, and released again when Init ends the job at once.
         this.Reserve(item);
         job.Init(item, source, target, this);
+        if (job.state == OverheadConveyorCartJob.State.FINISHED)
+        {
+            this.Free(item);
+        }
     }
 
     public void OnBeforeSerialize()

@@ -237,6 +237,25 @@ namespace Tests
 		}
 
 		[UnityTest]
+		public IEnumerator UnreachableStationLeavesItemFree() {
+			var s1 = objectFactory.Create("OverheadConveyorStation", 5, 2).GetComponent<OverheadConveyorCC>();
+			objectFactory.Create("OverheadConveyorPath", 5, 3);
+			// A station on another network: the cart has no path to it.
+			var s2 = objectFactory.Create("OverheadConveyorStation", 8, 8).GetComponent<OverheadConveyorCC>();
+			s1.linkedStations.Add(s2);
+			yield return null;
+			yield return null;
+			yield return null;
+			yield return null;
+			yield return null;
+			var log = objectFactory.Create("Log", 5, 2);
+			yield return new WaitForSeconds(2f);
+			// The job ends at once, so the log must not stay reserved.
+			Assert.IsNull(s1.Cart.job);
+			Assert.IsEqual(log.Available(), true);
+		}
+
+		[UnityTest]
 		public IEnumerator JobIsCreatedSeri() {
 
 			var s1 = objectFactory.Create("OverheadConveyorStation", 5, 2).GetComponent<OverheadConveyorCC>();
