@@ -44,13 +44,12 @@ public class PassengerHold {
 
     public void LoadAll() {
         // Queues every player actor to walk to the ship and board; boarding calls Load later, so
-        // the hold is only emptied here.
+        // passengers already held stay aboard.
         foreach (ActorCC a in Faction.Player.All) {
             a.workSystem.QueueTask(taskPool.Spawn().Init(diContainer.Instantiate<Actions.Goto>().Init(ShipCC.instance.gameObject, true), diContainer.Instantiate<Actions.Board>()));
             a.ResetWorkSystem();
         }
 
-        content.Clear();
         shipCargoEvent.Fire();
     }
 
