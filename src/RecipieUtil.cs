@@ -43,7 +43,7 @@ public class RecipieUtil
     public string BuiltFromLocalized(BuildingRecipeInfo ri)
     {
         return BuiltFrom(ri)
-            .Distinct()
+            ?.Distinct()
             .Select(type => $"{BuiltFrom(ri).Where(j => j == type).Count()}*{type.localizedName}")
             .Cat() ?? string.Empty;
     }
