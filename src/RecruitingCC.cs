@@ -45,7 +45,7 @@ public class RecruitingCC : BuildingCC<RecruitingInfo>, ISerializationCallbackRe
             }
             eventHappened.Fire( new MessageInfo {
                 text = localization.Get("Message.RecruitmentSuccess") + "\n#person" +
-                       ExtCollections.Cat(actorsToRecruit.Select(a => a.Meta().givenname), ", "),
+                       ExtCollections.Cat(ValidActorsToRecruit.Select(a => a.Meta().givenname), ", "),
                 icon = "Chat",
                 place = tileManager.Get (gameObject, 0, 0)});
 

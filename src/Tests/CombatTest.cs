@@ -5,6 +5,7 @@ using ModestTree;
 using UniRx;
 using System.Linq;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace Tests
 {
@@ -39,6 +40,23 @@ namespace Tests
 			// Matching on the type name assumes the settler is the only SettlerMale on the map, so
 			// a count of zero means it despawned.
 			Assert.That(Object.FindObjectsOfType<ActorCC>().Where(a=>a.type.name=="SettlerMale").Count()==0);//was despawned
+		}
+
+		[UnityTest]
+		public IEnumerator RecruitAfterARecruitDied() {
+			yield return CreateBonfire();
+			var flag = objectFactory.Create("RecruitingFlag", 5, 5).GetComponent<RecruitingCC>();
+			var dying = objectFactory.Create("settlerMale", 3f, 3f).GetComponent<ActorCC>();
+			var living = objectFactory.Create("settlerMale", 4f, 4f).GetComponent<ActorCC>();
+			flag.InitLists(new List<ActorCC> { dying, living }, new List<ActorCC>(), new Dictionary<ObjectType, int>());
+			dying.GetComponent<HitpointCC>().Damage(9999, false);
+			dying.GetComponent<DeathController>().deathPerSecond = 10f;
+			yield return new WaitUntilWithTimeout(() => dying == null, "despawn", 5);
+			flag.ExecuteRecruitment();
+			yield return null;
+			// The flag is used up and the living recruit joins the player.
+			Assert.That(flag == null);
+			Assert.That(living.faction == Faction.Player);
 		}
 
 		[UnityTest]
