@@ -159,7 +159,7 @@ public class RecruitingIPC : AbstractIPC {
         }
 
         if (n < selectedFlag.goodRequirements.Count()) {
-            return !selectedFlag.RequirementMet(selectedFlag.goodRequirements.ElementAt(n))
+            return selectedFlag.RequirementMet(selectedFlag.goodRequirements.ElementAt(n))
                 ? uiRepo.ColorActiveText
                 : uiRepo.colorImpossible;
         }
