@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using Zenject;
 
@@ -21,12 +22,20 @@ public class ScreenShotWatchdog : MonoBehaviour
 
         Debug.Log("Screenshot written to " + scPath);
 
-        // The quality level is switched before capturing, with expensive changes off, and is not
-        // restored here.
+        // The quality level is switched before capturing, with expensive changes off, and is
+        // restored on the next frame once the capture has been taken.
+        int previousQuality = QualitySettings.GetQualityLevel();
         QualitySettings.SetQualityLevel(1, false);
 
         // ScreenshotScale (1..16) is the capture's size multiplier; the file is written
         // asynchronously, so the logged path may not exist yet.
         ScreenCapture.CaptureScreenshot(scPath, settings.ScreenshotScale.value);
+        StartCoroutine(RestoreQualityAfterCapture(previousQuality));
+    }
+
+    private IEnumerator RestoreQualityAfterCapture(int level)
+    {
+        yield return null;
+        QualitySettings.SetQualityLevel(level, false);
     }
 }

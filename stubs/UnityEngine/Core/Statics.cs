@@ -172,6 +172,7 @@ namespace UnityEngine
     {
         static int s_Level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => s_Level = index;
+        public static int GetQualityLevel() => s_Level;
     }
 
     public class ScreenCapture
