@@ -131,7 +131,7 @@ namespace Tests
 			Assert.That(Slimebert.GetComponent<HitpointCC>().HealthPercentage<1f);
 		}
 
-		[UnityTest, NUnit.Framework.Ignore("asserts on Slimebert, the slime from before the reload, which the reload destroys and replaces")]
+		[UnityTest, NUnit.Framework.Ignore("the next Attack task reuses, in the same frame, the pooled Task the test waits on, so an Attack stays in it until one side dies")]
 		public IEnumerator LefAttacksSlimeSeri()
 		{
 			yield return CreateBonfire();
@@ -142,6 +142,7 @@ namespace Tests
 			yield return SerializeAndDeserialize();
 			RunGeneralConsistencyTests();
 
+			Slimebert = actorCollection.First(a=>a.GetObjectType()==Slime);
 			Assert.That(Faction.Enemy.All.Count()==1);
 			Assert.That(Faction.Enemy.All.Contains(Slimebert));
 
@@ -162,6 +163,7 @@ namespace Tests
 			yield return SerializeAndDeserialize();
 			RunGeneralConsistencyTests();
 
+			Slimebert = actorCollection.First(a=>a.GetObjectType()==Slime);
 			Assert.That(LefAction<Actions.Attack>()!=null);
 			Assert.That(LefAction<Actions.Attack>().enemy==Slimebert.GetComponent<HitpointCC>());
 
@@ -170,6 +172,7 @@ namespace Tests
 			yield return SerializeAndDeserialize();
 			RunGeneralConsistencyTests();
 
+			Slimebert = actorCollection.First(a=>a.GetObjectType()==Slime);
 			Assert.That(Slimebert.GetComponent<HitpointCC>().hitpoints<Slime.CI<HitpointInfo>().MaxHitpoints);
 			Assert.That(Slimebert.GetComponent<HitpointCC>().HealthPercentage<1f);
 		}
