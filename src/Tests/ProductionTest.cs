@@ -199,7 +199,7 @@ namespace Tests
         /// The well has an active job only when a recipe is queued and an output stockpile accepts
         /// water buckets.
         /// </summary>
-        [UnityTest, NUnit.Framework.Ignore("asserts ActiveJobs() both empty and null; it returns a sequence, never null")] public IEnumerator WellSetup()
+        [UnityTest] public IEnumerator WellSetup()
         {
             yield return CreateBonfire();
             yield return SetupSettlerAndNavmesh();
@@ -212,25 +212,25 @@ namespace Tests
             Assert.IsEqual(ws.outputStockpiles.Count(), 0);
             Assert.IsEqual(ws.jobs.Count(), 0);
             Assert.IsEqual(ws.ActiveJobs().Count(), 0);
-            // ActiveJobs is asserted to be null as well as empty at each stage.
-            Assert.IsNull(ws.ActiveJobs());
+            // ActiveJobs is asserted to be non-null as well as empty at each stage.
+            Assert.IsNotNull(ws.ActiveJobs());
             RunGeneralConsistencyTests();
 
             var recipie = ws.type.recipies.First();
             ws.jobs.Add(recipie);
             Assert.IsEqual(ws.ActiveJobs().Count(), 0);
-            Assert.IsNull(ws.ActiveJobs());
+            Assert.IsNotNull(ws.ActiveJobs());
             RunGeneralConsistencyTests();
 
 
 
             StockpileZoneCC sp = zoneManager.Create<StockpileZoneCC>(new[] {Tile55});
             Assert.IsEqual(ws.ActiveJobs().Count(), 0);
-            Assert.IsNull(ws.ActiveJobs());
+            Assert.IsNotNull(ws.ActiveJobs());
             RunGeneralConsistencyTests();
             sp.typeFilter.AddType(objectTypeRepo.Get("WaterBucket"));
             Assert.IsEqual(ws.ActiveJobs().Count(), 0);
-            Assert.IsNull(ws.ActiveJobs());
+            Assert.IsNotNull(ws.ActiveJobs());
             RunGeneralConsistencyTests();
             // Only this last condition makes the job active, since the recipe and the filtered
             // stockpile are already in place.
