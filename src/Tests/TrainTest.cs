@@ -71,7 +71,7 @@ namespace Tests
             LocomotiveCC loc = locomotives[0];
             // Tile53 is the tile the locomotive is expected to spawn on; the value comes from the
             // base fixture.
-            Assert.Equals(tileManager.Get(loc), Tile53);
+            Assert.IsEqual(tileManager.Get(loc), Tile53);
             // A non-zero x rotation would mean the locomotive is tilted off the flat track.
             Assert.IsApproximately(loc.transform.rotation.eulerAngles.x, 0);
 
@@ -112,7 +112,7 @@ namespace Tests
             Assert.IsEqual(locomotives.Count(), 1);
             Assert.IsEqual(wagons.Count(), 4);
             LocomotiveCC loc = locomotives[0];
-            Assert.Equals(tileManager.Get(loc), Tile53);
+            Assert.IsEqual(tileManager.Get(loc), Tile53);
             Assert.IsApproximately(loc.transform.rotation.eulerAngles.x, 0);
 
             yield return null;
@@ -157,23 +157,23 @@ namespace Tests
             Assert.IsNotNull(loc);
             Assert.IsNotNull(loctw);
             Assert.IsNotNull(loc.train);
-            Assert.Equals(loc.train.locomotive, loc);
-            Assert.Equals(loc.train.wagons.Count, 4);
-            Assert.Equals(loc.state, LocomotiveCC.TrainState.Stopped);
-            Assert.Equals(loc.active, false);
-            Assert.Equals(loc.cargoLocked, false);
-            Assert.Equals(loc.ShouldDrive(), false);
+            Assert.IsEqual(loc.train.locomotive, loc);
+            Assert.IsEqual(loc.train.wagons.Count, 4);
+            Assert.IsEqual(loc.state, LocomotiveCC.TrainState.Stopped);
+            Assert.IsEqual(loc.active, false);
+            Assert.IsEqual(loc.cargoLocked, false);
+            Assert.IsEqual(loc.ShouldDrive(), false);
             Assert.That(loc.speed < 0.1f);
 
             Assert.IsNotNull(loctw);
             // A stopped, inactive train must not report that its track connection is drivable.
-            Assert.Equals(loctw.trackConnection.CanDrive(), false);
+            Assert.IsEqual(loctw.trackConnection.CanDrive(), false);
 
            
             loc.active = true;
             // 1.5 s gives the locomotive time to speed up past 0.1.
             yield return new WaitForSeconds(1.5f);
-            Assert.Equals(loc.ShouldDrive(), true);
+            Assert.IsEqual(loc.ShouldDrive(), true);
             Assert.That(loc.speed > 0.1f);
             
 
@@ -216,7 +216,7 @@ namespace Tests
 
         }
 
-        [NUnit.Framework.Ignore("LocomotiveCC sets speed to 0 on load and the wagons find their track again only after 11 fixed steps, so speed > 0.1 just after a reload needs long real-time load frames")]
+        [NUnit.Framework.Ignore("LocomotiveCC sets speed to 0 on load and the wagons find their track again only after 11 fixed steps, so ShouldDrive() and speed > 0.1 just after a reload need long real-time load frames")]
         [UnityTest]
         public IEnumerator DriveTrainSeri()
         {
@@ -241,16 +241,16 @@ namespace Tests
             Assert.IsNotNull(loc);
             Assert.IsNotNull(loctw);
             Assert.IsNotNull(loc.train);
-            Assert.Equals(loc.train.locomotive, loc);
-            Assert.Equals(loc.train.wagons.Count, 4);
-            Assert.Equals(loc.state, LocomotiveCC.TrainState.Stopped);
-            Assert.Equals(loc.active, false);
-            Assert.Equals(loc.cargoLocked, false);
-            Assert.Equals(loc.ShouldDrive(), false);
+            Assert.IsEqual(loc.train.locomotive, loc);
+            Assert.IsEqual(loc.train.wagons.Count, 4);
+            Assert.IsEqual(loc.state, LocomotiveCC.TrainState.Stopped);
+            Assert.IsEqual(loc.active, false);
+            Assert.IsEqual(loc.cargoLocked, false);
+            Assert.IsEqual(loc.ShouldDrive(), false);
             Assert.That(loc.speed < 0.1f);
 
             Assert.IsNotNull(loctw);
-            Assert.Equals(loctw.trackConnection.CanDrive(), false);
+            Assert.IsEqual(loctw.trackConnection.CanDrive(), false);
 
            
             loc.active = true;
@@ -265,7 +265,7 @@ namespace Tests
             // to a replaced object.
             loc = locomotives[0];
             
-            Assert.Equals(loc.ShouldDrive(), true);
+            Assert.IsEqual(loc.ShouldDrive(), true);
             Assert.That(loc.speed > 0.1f);
             
             // Wait until train has arrived at around the middle
