@@ -297,14 +297,14 @@ public class TileManager
     public IEnumerable<Tile> TilesAroundSquare(int x, int y, float range = 10f)
     {
         // range tiles are centred on x,y. For range 3 this gives offsets -1, 0 and 1 (three
-        // tiles); for an even range such as 2, the offsets are -0.5 and 0.5, which the float Get
-        // then rounds.
+        // tiles); for an even range such as 2, the offsets are -0.5 and 0.5, which are then
+        // floored.
         range--;
         for (float dx = -range / 2; dx <= range / 2; dx++)
         {
             for (float dy = -range / 2; dy <= range / 2; dy++)
             {
-                Tile t = Get(x + dx, y + dy);
+                Tile t = Get(Mathf.FloorToInt(x + dx), Mathf.FloorToInt(y + dy));
                 if (t != null)
                 {
                     yield return t;
