@@ -45,7 +45,9 @@ public class ToolManagementScreen : ModalPanel, IPageSelectionClient
     private List<ToolCC> ToShow(int page)
     {
         // The last page takes only the remainder: with 9 tools, page 2 starts at 8 and takes 1.
-        return Tools.GetRange(page * ToolsPerPage, Mathf.Min(ToolsPerPage, Tools.Count() - page * ToolsPerPage));
+        var tools = Tools;
+        var start = Mathf.Min(page * ToolsPerPage, tools.Count);
+        return tools.GetRange(start, Mathf.Min(ToolsPerPage, tools.Count - start));
     }
 
     public int NumberOfPages()
