@@ -11,8 +11,8 @@ public class TrackLayer : ModalPanel
   public GameObject container;
   public static GameObject lastTrack;
   /// <summary>
-  /// history, positionhistory, rotationhistory and heighthistory are parallel lists; every add and
-  /// remove must touch all four or Undo reads mismatched entries.
+  /// history, positionhistory, rotationhistory, heighthistory and steplengthhistory are parallel lists;
+  /// every add and remove must touch all five or Undo reads mismatched entries.
   /// </summary>
   List<GameObject> history = new List<GameObject>();
   public static Vector3 lastPosition;
@@ -21,6 +21,7 @@ public class TrackLayer : ModalPanel
   public static int rotation;
   List<int> rotationhistory = new List<int>();
   List<bool> heighthistory = new List<bool>();
+  List<float> steplengthhistory = new List<float>();
   GameObject IndicationArrow;
   bool high;
   [Inject] readonly ObjectFactory objectFactory;
@@ -106,6 +107,7 @@ public class TrackLayer : ModalPanel
       history.RemoveAt(history.Count - 1);
       rotationhistory.RemoveAt(rotationhistory.Count - 1);
       heighthistory.RemoveAt(heighthistory.Count - 1);
+      steplengthhistory.RemoveAt(steplengthhistory.Count - 1);
       positionhistory.RemoveAt(positionhistory.Count - 1); 
       objectDestroyer.Destroy(lastified);
 
@@ -116,7 +118,7 @@ public class TrackLayer : ModalPanel
         // successor starts from.
         rotation = rotationhistory.ElementAt(history.Count - 1);
         high = heighthistory.ElementAt(history.Count - 1);
-        SetLastPosition(positionhistory.ElementAt(history.Count - 1));
+        SetLastPosition(positionhistory.ElementAt(history.Count - 1), steplengthhistory.ElementAt(history.Count - 1));
       }
       else
       {
@@ -152,6 +154,7 @@ public class TrackLayer : ModalPanel
       rotationhistory.Add(rotation);
       history.Add(lastTrack);
       heighthistory.Add(high);
+      steplengthhistory.Add(steplength);
       SetLastPosition(nextPosition,steplength);      
       trackLayerStateChanged.Fire();
     }      
@@ -179,8 +182,8 @@ public class TrackLayer : ModalPanel
   /// <summary>
   /// high flips after TryGo, so the ramp is placed and the arrow positioned with the old level.
   /// </summary>
-  public void GoUp() { if (!high) { TryGo("TracksRamp",0,0,0.5f,2f); high = true; }  }
-  public void GoDown() { if (high) { TryGo("TracksRamp",180,0,0.5f,2f); high = false; } }
+  public void GoUp() { if (!high) { TryGo("TracksRamp",0,0,0.5f,2f); high = true; if (lastTrack != null) heighthistory[heighthistory.Count - 1] = high; }  }
+  public void GoDown() { if (high) { TryGo("TracksRamp",180,0,0.5f,2f); high = false; if (lastTrack != null) heighthistory[heighthistory.Count - 1] = high; } }
   /// <summary>
   /// Only switches the input action to placing a straight piece; history starts when
   /// StartNewTrack(GameObject, int) is called with the placed piece.
@@ -191,12 +194,13 @@ public class TrackLayer : ModalPanel
     lastPosition = go.transform.position;
     nextPosition = lastPosition+(go.transform.rotation*Vector3.forward);
     lastTrack = go;
-    // Records nextPosition, not the piece position, so an undo back to this entry moves the cursor
-    // one step ahead of the piece.
-    positionhistory.Add(nextPosition);
+    // Records the piece position, as TryGo entries do, so an undo back to this entry restores the
+    // cursor at the piece.
+    positionhistory.Add(lastPosition);
     rotationhistory.Add(rotation);
     history.Add(lastTrack);
     heighthistory.Add(high);
+    steplengthhistory.Add(1f);
     trackLayerStateChanged.Fire(); }
   void OnDrawGizmos()
   {
