@@ -77,12 +77,13 @@ public class TrainWagonCC : WorldObjectController<TrainWagonInfo>, ISerializatio
 
   public void ProcessDrop(GameObject go)
   {
-    if (go.IsItem())
+    if (go.IsItem() && !trainWagonCollection.Any(x => x.cargo == go))
     {
-      // Every wagon able to load on the item's tile is given the same item.
+      // The first wagon able to load on the item's tile is given the item.
       foreach (var wagon in trainWagonCollection.Where(CanLoad).Where(x=>tileManager.Get(x)==tileManager.Get(go)))
       {
         wagon.LoadCargo(go);
+        break;
       }    
     }
   }  
@@ -91,7 +92,7 @@ public class TrainWagonCC : WorldObjectController<TrainWagonInfo>, ISerializatio
   {
     if (go.IsItem())
     {
-      foreach (var wagon in trainWagonCollection.Where(CanLoad).Where(x=>tileManager.Get(x)==tileManager.Get(go)))
+      foreach (var wagon in trainWagonCollection.Where(x=>tileManager.Get(x)==tileManager.Get(go)))
       {
         // Clears the wagon's reference when the item is picked up from it.
         if (wagon.cargo == go) {
@@ -106,6 +107,10 @@ public class TrainWagonCC : WorldObjectController<TrainWagonInfo>, ISerializatio
     if (cargo != null)
     {
       SerializationUtil.GameObjectToString(cargo, ref _cargorep);
+    }
+    else
+    {
+      _cargorep = string.Empty;
     }
   }
 

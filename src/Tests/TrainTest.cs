@@ -118,6 +118,29 @@ namespace Tests
             yield return null;
         }
 
+        [UnityTest]
+        public IEnumerator UnloadedWagonStaysEmptyAfterReload()
+        {
+            yield return CreateBonfire();
+            BuildTrackAndFactory();
+            this.trainFactories[0].BuildTrain();
+            yield return null;
+            // A log created on a cargo wagon's tile is loaded into that wagon.
+            GameObject log = objectFactory.Create(objectTypeRepo.Get("log"), tileManager.Get(5, 2));
+            Assert.IsEqual(wagons.Count(w => w.cargo == log), 1);
+            yield return SerializeAndDeserialize();
+            // Unloaded as an inserter does, then dropped on another tile.
+            TrainWagonCC wagon = wagons.Single(w => w.cargo != null);
+            log = wagon.cargo;
+            wagon.UnloadCargo();
+            tileManager.Get(log).ProcessPickup(log);
+            log.transform.position = Tile33;
+            Tile33.ProcessDrop(log);
+            yield return SerializeAndDeserialize();
+            Assert.That(wagons.All(w => w.cargo == null));
+            Assert.IsEqual(Tile33.itemsOnTile.Count(), 1);
+        }
+
         /// <summary>
         /// Lays straight track at x 5, z 0 to 9, then puts the factory on the first four of those
         /// tiles. The track goes first, so the factory sits on existing rails.
