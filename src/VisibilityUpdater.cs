@@ -36,6 +36,8 @@ public class VisibilityUpdater : WorldObjectController<VisibilityUpdaterInfo>
     var newvis = tileManager.Get(gameObject)?.visible ?? false;
     
     // Renderers change only when visibility flips, so repeated checks do not restart particles.
+    // The renderer's own state is the start, as a drop on a hidden tile may already have hidden it.
+    visible = GetComponent<MeshRenderer>().enabled;
     if (visible != newvis) {
       visible = newvis;
       if (visible) {
