@@ -37,10 +37,10 @@ public partial class BehavioursIdle
 		// to a random claim of their own faction whose colour is active for them.
 		if (actor.faction.hasHome() && !actor.CanAccess(tile))
 		{
-			ClaimCC randomOrDefault = claimControllers.NotNull().Where((ClaimCC cc) => cc.Meta().faction == actor.faction && actor.colorRestriction.ColorIsActive(cc.color)).RandomOrDefault();
-			if (randomOrDefault != null)
+			ClaimCC claim = claimControllers.NotNull().Where((ClaimCC cc) => cc.Meta().faction == actor.faction && actor.colorRestriction.ColorIsActive(cc.color)).RandomOrDefault();
+			if (claim != null)
 			{
-				Vector3 colonyCenter = tileManager.Get(randomOrDefault.gameObject);
+				Vector3 colonyCenter = tileManager.Get(claim.gameObject);
 				return taskPool.Spawn().Init(new AbstractAction[1] { wanderPool.Spawn().Init(colonyCenter) });
 			}
 		}
@@ -67,20 +67,20 @@ public partial class BehavioursIdle
 	{
 		// The first flag listing this actor wins; a flag that is destroyed or has no reachable
 		// tile nearby is skipped, not treated as failure.
-		foreach (RecruitingCC item in from f in recruitingFlags
+		foreach (RecruitingCC flag in from f in recruitingFlags
 			where f.ValidActorsToRecruit.Contains(actor)
 			select f)
 		{
-			if (item == null || item.gameObject == null)
+			if (flag == null || flag.gameObject == null)
 			{
 				continue;
 			}
-			Tile randomTileAroundWhere = tileManager.RandomTileAroundWhere(item.gameObject, Tile.IsOnNavMesh, 5, 100);
-			if (randomTileAroundWhere == null)
+			Tile tile = tileManager.RandomTileAroundWhere(flag.gameObject, Tile.IsOnNavMesh, 5, 100);
+			if (tile == null)
 			{
 				continue;
 			}
-			return taskPool.Spawn().Init(new AbstractAction[1] { wanderPool.Spawn().Init(randomTileAroundWhere) });
+			return taskPool.Spawn().Init(new AbstractAction[1] { wanderPool.Spawn().Init(tile) });
 		}
 		return null;
 	}

@@ -94,15 +94,15 @@ public class BehavioursNeeds
 		{
 			// Houses are considered only for actors without one; a house must be enabled,
 			// accessible, suitable for the actor and free.
-			foreach (HouseCC item in from h in houseCollection.AvailableElements().Where(BehaviourEnabled).Where(actor.CanAccess)
+			foreach (HouseCC house in from h in houseCollection.AvailableElements().Where(BehaviourEnabled).Where(actor.CanAccess)
 				where actor.CanLiveIn(h)
 				where HouseCC.Free(h)
 				select h)
 			{
 				return taskPool.Spawn().Init(new AbstractAction[2]
 				{
-					gotoPool.Spawn().Init(tileManager.Get(item)),
-					moveinPool.Spawn().Init(item)
+					gotoPool.Spawn().Init(tileManager.Get(house)),
+					moveinPool.Spawn().Init(house)
 				});
 			}
 		}
@@ -133,14 +133,14 @@ public class BehavioursNeeds
 	public Task Socialize(ActorCC actor)
 	{
 		// The first available seat in the first enabled, accessible social building is taken.
-		foreach (SocialBuildingCC item in socialBuildings.NotNull().Where((SocialBuildingCC w) => w.enabled).Where(actor.CanAccess))
+		foreach (SocialBuildingCC building in socialBuildings.NotNull().Where((SocialBuildingCC w) => w.enabled).Where(actor.CanAccess))
 		{
-			foreach (BuildingCC<SocialBuildingInfo>.Seat item2 in item.Seats.AvailableElements())
+			foreach (BuildingCC<SocialBuildingInfo>.Seat seat in building.Seats.AvailableElements())
 			{
 				return taskPool.Spawn().Init(new AbstractAction[2]
 				{
-					gotoPool.Spawn().Init(item.GetInteractionSpotGlobal(item2), item.GetInteractionRotationGlobal(item2)),
-					socializePool.Spawn().Init(item, item2)
+					gotoPool.Spawn().Init(building.GetInteractionSpotGlobal(seat), building.GetInteractionRotationGlobal(seat)),
+					socializePool.Spawn().Init(building, seat)
 				});
 			}
 		}

@@ -33,12 +33,12 @@ public class CodeReflectionBinder {
 				var method = genericMethods.Single().MakeGenericMethod(type);
 				var obj = method.Invoke(container, null);
 
-				var nope = typeof(ConcreteIdBinderGeneric<>).MakeGenericType(type);
-				var metho = nope.GetMethod("FromComponentInHierarchy");
+				var binderType = typeof(ConcreteIdBinderGeneric<>).MakeGenericType(type);
+				var fromComponentInHierarchy = binderType.GetMethod("FromComponentInHierarchy");
 
 				// The arguments passed are the FromComponentInHierarchy parameters, in declaration
 				// order.
-				s = metho.Invoke(obj, new object[] { null, true }) as ScopeArgConditionCopyNonLazyBinder;
+				s = fromComponentInHierarchy.Invoke(obj, new object[] { null, true }) as ScopeArgConditionCopyNonLazyBinder;
 				break;
 			// Prefab bindings set scope and laziness here, leave s null and skip the shared tail,
 			// so arguments are ignored on this path.

@@ -60,14 +60,14 @@ public class IslandMouseSelector : MonoBehaviour
 
     IEnumerator FadeOut()
     {
-        var campa = FindObjectOfType<CanvasGroup>();
+        var canvasGroup = FindObjectOfType<CanvasGroup>();
         // Roughly 20 frames of fade; alpha is then forced to 1 because float steps may stop short.
         for(float f = 0f;f<1f;f+=0.05f)
         {
-            campa.alpha = f;
+            canvasGroup.alpha = f;
             yield return null;
         }
-        campa.alpha = 1f;
+        canvasGroup.alpha = 1f;
         yield return null;
         
         // The chosen island's map travels in globalInfo, bound into the main scene's container.

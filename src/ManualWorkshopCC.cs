@@ -131,9 +131,9 @@ public class StockpileCollection : List<StockpileZoneCC>, ISerializationCallback
 
 	private void CheckRemove(ZoneCC z)
 	{
-		var zOS = z as StockpileZoneCC;
-		if (zOS != null)
-			this.SafeRemove(zOS);
+		var stockpileZone = z as StockpileZoneCC;
+		if (stockpileZone != null)
+			this.SafeRemove(stockpileZone);
 	}
 
 	public void OnBeforeSerialize()
@@ -161,10 +161,10 @@ public class StockpileCollection : List<StockpileZoneCC>, ISerializationCallback
 
 	private void OnDelayedDeserialize()
 	{
-		foreach (var zOSSD in _elements)
+		foreach (var serializedZone in _elements)
 		{
 			StockpileZoneCC z = null;
-			zoneManager.StringToZone(zOSSD, ref z);
+			zoneManager.StringToZone(serializedZone, ref z);
 			if (z != null)
 				this.Add(z);
 		}

@@ -155,8 +155,8 @@ public class MapGenerator : AbstractMapGenerator
 			playerspawnpoint = spawnPoint;
 		}
 
-		var parseRecipieString = Util.ParseRecipieString(spawn.ToSpawn);
-		foreach (var type in parseRecipieString.Select(objectTypeRepo.Get))
+		var typeNames = Util.ParseRecipieString(spawn.ToSpawn);
+		foreach (var type in typeNames.Select(objectTypeRepo.Get))
 		{
 			var obj = mapSpawner.DoSpawn(spawnPoint, type, spawn.Faction, false);
 			stuffSpawned.AddRange(obj);

@@ -103,13 +103,13 @@ public class TrackLayer : ModalPanel
   {
     if (history.Count > 0)
     {
-      GameObject lastified = history.ElementAt(history.Count - 1);
+      GameObject removedTrack = history.ElementAt(history.Count - 1);
       history.RemoveAt(history.Count - 1);
       rotationhistory.RemoveAt(rotationhistory.Count - 1);
       heighthistory.RemoveAt(heighthistory.Count - 1);
       steplengthhistory.RemoveAt(steplengthhistory.Count - 1);
       positionhistory.RemoveAt(positionhistory.Count - 1); 
-      objectDestroyer.Destroy(lastified);
+      objectDestroyer.Destroy(removedTrack);
 
       if (history.Count > 0) 
       {

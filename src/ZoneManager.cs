@@ -125,11 +125,11 @@ public class ZoneManager {
 	/// order wins.
 	/// </summary>
 	public T GetByName<T>(string r) where T : MonoBehaviour {
-		var temp1 = farmZones.NotNull().FirstOrDefault(x => x.name == r) as T;
-		if (temp1 != null) { return temp1; }
+		var farmZone = farmZones.NotNull().FirstOrDefault(x => x.name == r) as T;
+		if (farmZone != null) { return farmZone; }
 
-		var temp2 = stockpileZones.NotNull().FirstOrDefault(x => x.name == r) as T;
-		if (temp2 != null) { return temp2; }
+		var stockpileZone = stockpileZones.NotNull().FirstOrDefault(x => x.name == r) as T;
+		if (stockpileZone != null) { return stockpileZone; }
 
 		return groveZones.NotNull().FirstOrDefault(x => x.name == r) as T;
 	}
