@@ -9,11 +9,11 @@ using Vexe.Runtime.Extensions;
 public class TwoWayLookProcessorCB : TwoWayLookProcessor<ConveyorBeltCC>
 {
     [Zenject.Inject]
-    private ReactiveCollection<ConveyorBeltCC> ocs;
+    private ReactiveCollection<ConveyorBeltCC> belts;
 
     public override IEnumerable<ConveyorBeltCC> GetCollection()
     {
-        return ocs;
+        return belts;
     }
 }
 

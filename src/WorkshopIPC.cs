@@ -23,7 +23,7 @@ public class WorkshopIPC : AbstractIPC {
 	[Inject] private Signal.IconGeneratorFinished iconGeneratorFinished;
 	[Inject] private Signal.SelectionChanged selectionChanged;
 	[Inject] private Signal.InfoPanelNewSelection infoPanelNewSelection;
-	[Inject] private Signal.EveryHalfSecond everySecond;
+	[Inject] private Signal.EveryHalfSecond everyHalfSecond;
 	[Inject] private RecipieUtil recipieUtil;
 
 	public override void Initialize(object o) {
@@ -58,7 +58,7 @@ public class WorkshopIPC : AbstractIPC {
 		var status = uiRepo.ButtonLabelIcon(gameObject);
 		// The icon background is kept fully transparent, and only the text colour reports the
 		// status.
-		ExtGameObjectUI.UIColorText(ExtGameObjectUI.UITooltip(ExtGameObjectUI.UIText(ExtGameObjectUI.UIIcon(ExtGameObjectUI.UIColorImage(status, everySecond,()=>new Color(0,0,0,0)), "Empty"), everySecond, ()=>localization.Get(WorkshopStatus())), ()=>new TooltipInfo(WorkshopStatus())),everySecond,WorkshopStatusColor);
+		ExtGameObjectUI.UIColorText(ExtGameObjectUI.UITooltip(ExtGameObjectUI.UIText(ExtGameObjectUI.UIIcon(ExtGameObjectUI.UIColorImage(status, everyHalfSecond,()=>new Color(0,0,0,0)), "Empty"), everyHalfSecond, ()=>localization.Get(WorkshopStatus())), ()=>new TooltipInfo(WorkshopStatus())),everyHalfSecond,WorkshopStatusColor);
 		
 		uiRepo.HR(gameObject);
 		CreateUIAssignJob();
