@@ -4,7 +4,7 @@ using Zenject;
 /// <summary>
 /// Draws the current action's icon next to the cursor, on a dark rounded frame.
 /// </summary>
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class ActionIconRenderer : MonoBehaviour
 {
     [Inject]

@@ -290,7 +290,7 @@ public class DoFollow : MonoBehaviour
 }
 
 //State telling that the debugmode is active or not. That way it can be changed with the panel
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class DebugModeState
 {
     public bool active = true;

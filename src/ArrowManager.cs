@@ -4,7 +4,7 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class ArrowManager : MonoBehaviour {
     private List<GameObject> arrows = new List<GameObject>();
 

@@ -7,7 +7,7 @@ using Zenject;
 /// <summary>
 /// A new instance is made each time it is resolved.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Transient, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Transient, true, null, null, Bind.SceneAll)]
 public class AssetLoader
 {
     [Inject]

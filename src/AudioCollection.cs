@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Collections/Audio")]
-[Bind(Bind.From.PrefabInstance, Bind.As.Single, true, "audio/AudioCollection", null, 255)]
+[Bind(Bind.From.PrefabInstance, Bind.As.Single, true, "audio/AudioCollection", null, Bind.SceneAll)]
 public class AudioCollection : ScriptableObject {
     [Header("Ambient sounds")]
     public SimpleAudioCollection

@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class BehavioursAgriculture
 {
     [Inject]

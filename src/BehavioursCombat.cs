@@ -4,7 +4,7 @@ using UniRx;
 using System;
 using System.Linq;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class BehavioursCombat
 {
     [Inject]

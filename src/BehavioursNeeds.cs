@@ -6,7 +6,7 @@ using Zenject;
 
 using Actions;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class BehavioursNeeds
 {
 	[Inject] private TileManager tileManager;

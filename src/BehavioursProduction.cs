@@ -10,7 +10,7 @@ using Actions;
 /// Single shared instance; its public methods are handed to TaskTypeRepo as task generators, so
 /// each must return null when it has nothing to offer.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single, scene: 255)]
+[Bind(Bind.From.New, Bind.As.Single, scene: Bind.SceneAll)]
 public class BehavioursProduction {
     [Inject] ObjectTypeRepo objectTypeRepo;
     [Inject] TileManager tileManager;

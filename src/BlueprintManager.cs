@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class BlueprintManager : MonoBehaviour
 {
     [Inject] InputManager inputManager;

@@ -9,7 +9,7 @@ using UnityEngine.PostProcessing;
 using Zenject;
 using Random = UnityEngine.Random;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 1)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneMain)]
 public class CameraTarget
 {
   [Inject] private MapSizeInfo mapSize;

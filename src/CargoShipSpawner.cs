@@ -3,7 +3,7 @@ using UniRx;
 using Zenject;
 using System.Collections.Generic;
 
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, scene: 1)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, scene: Bind.SceneMain)]
 public class CargoShipSpawner : MonoBehaviour {
     public List<SupplyingShip> supplyingShips = new List<SupplyingShip>();
 

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Cursor textures, one for each kind of player action.
 /// </summary>
 [CreateAssetMenu(menuName = "Collections/CursorRepo")]
-    [Bind(Bind.From.PrefabInstance, Bind.As.Single, true, "ui/Repo/CursorRepo", null, 255)]
+    [Bind(Bind.From.PrefabInstance, Bind.As.Single, true, "ui/Repo/CursorRepo", null, Bind.SceneAll)]
 public class CursorRepo : ScriptableObject
 {
     public Texture2D normal;

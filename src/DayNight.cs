@@ -7,7 +7,7 @@ using VolumetricFogAndMist;
 using Signal;
 using Zenject;
 
-[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class DayNight : MonoBehaviour
 {
     public float time;

@@ -9,7 +9,7 @@ using UnityEngine.Rendering;
 using System.Runtime.CompilerServices;
 using UniRx;
 
-[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 2)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, Bind.SceneMenu)]
 public class DioramaGenerator : MonoBehaviour
 {
     [Inject] ObjectFactory objectFactory;

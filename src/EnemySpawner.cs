@@ -6,7 +6,7 @@ using UniRx;
 using Zenject;
 using Object = UnityEngine.Object;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class EnemySpawner
 {
     [Inject] private readonly MapSizeInfo mapSize;

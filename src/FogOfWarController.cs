@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.PrefabInstance, Bind.As.Single, false, "misc/FogOfWar", null, 1)]
+[Bind(Bind.From.PrefabInstance, Bind.As.Single, false, "misc/FogOfWar", null, Bind.SceneMain)]
 public class FogOfWarController : MonoBehaviour
 {
     private Texture2D tex;

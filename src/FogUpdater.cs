@@ -3,7 +3,7 @@ using UnityEngine;
 using VolumetricFogAndMist;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 1)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneMain)]
 internal class FogUpdater
 {
     private bool inited;

@@ -5,7 +5,7 @@ using Zenject;
 /// <summary>
 /// Bound as one shared instance, so every road uses the same processor.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class FourWayLookProcessorRoad : FourWayLookProcessor<RoadCC>
 {
 	[Inject]

@@ -3,7 +3,7 @@ using Zenject;
 using UnityEngine.UI;
 using UnityEngine;
 
-[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 1)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, Bind.SceneMain)]
 public class HelpWindowCC : ModalPanel, IPageSelectionClient
 {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Replaces icon tags in text with TextMeshPro sprite markup.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]public class IconParser
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]public class IconParser
 {
     /// <summary>
     /// With indexer initialisers, a repeated key replaces the earlier entry, so "#happy" ends with

@@ -4,7 +4,7 @@ using Zenject;
 /// <summary>
 /// Tracks whether the link arrows are shown and asks for them to be redrawn when toggled.
 /// </summary>
-[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, scene: 1)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, scene: Bind.SceneMain)]
 public class LinkOverlayToggler : MonoBehaviour {
     public bool Active = false;
 

@@ -3,7 +3,7 @@ using System.Linq;
 using UniRx;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.New, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class LocalizationTemplateGenerator
 {
 	[Inject] PathLibrary pathLibrary;

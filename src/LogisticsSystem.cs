@@ -8,7 +8,7 @@ using Zenject;
 /// Registry of logistics clients, filled automatically as stockpiles and zeppelin stations are
 /// added.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class LogisticsSystem : List<ILogisticsClient>
 {
     [Inject]

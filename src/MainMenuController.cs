@@ -17,7 +17,7 @@ public static class SceneNames
     public static string MainScene = "Scenes/MainScene/MainScene";
 }
 
-[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 2)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, Bind.SceneMenu)]
 public class MainMenuController : MonoBehaviour {
 
     [Inject] ZenjectSceneLoader sceneLoader;

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
 using System;
 
-[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class MainMenuSceneInstaller : MonoInstaller<MainMenuSceneInstaller>
 {
     public override void InstallBindings()

@@ -4,7 +4,7 @@ using UniRx;
 using UnityEngine;
 using System;
 
-[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class MessageSystem : MonoBehaviour {
 	public GameObject prefab;
 

@@ -17,7 +17,7 @@ public class NeedType : ComponentInfo
     [Inject] private readonly Lazy<Localization> localization;
 }
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class NeedRepo
 {
 	public NeedType[] Needs;

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class NormalSaver : AbstractSaver {
 	public IEnumerable<string> ListExistingSaveFiles() {
 		var files = Directory.GetFiles(pathLibrary.Directory, "*" + extension);

@@ -7,7 +7,7 @@ using System.Linq;
 
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class ObjectMeshCombinerStarter
 {
     /// <summary>

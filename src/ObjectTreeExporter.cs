@@ -9,7 +9,7 @@ using Zenject;
 /// <summary>
 /// The trailing argument 2 is passed through to the Bind attribute unchanged.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single, false, null, null, 2)]
+[Bind(Bind.From.New, Bind.As.Single, false, null, null, Bind.SceneMenu)]
 public class ObjectTreeExporter
 {
     [Inject] private PathLibrary pathLibrary;

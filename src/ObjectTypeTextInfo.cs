@@ -7,7 +7,7 @@ using Zenject;
 /// Holds the type being described in a shared field, so each call that sets type changes it for
 /// later calls too.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class ObjectTypeTextInfo
 {
     public ObjectType type;

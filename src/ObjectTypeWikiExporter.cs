@@ -4,7 +4,7 @@ using System.Linq;
 using Zenject;
 using UniRx;
 
-[Bind(Bind.From.New, Bind.As.Single, false, null, null, 2)]
+[Bind(Bind.From.New, Bind.As.Single, false, null, null, Bind.SceneMenu)]
 public class ObjectTypeWikiExporter
 {
     [Inject] PathLibrary pathLibrary;

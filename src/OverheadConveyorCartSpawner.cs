@@ -4,7 +4,7 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.New, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class OverheadConveyorCartSpawner
 {
     [Inject]

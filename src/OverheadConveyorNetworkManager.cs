@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UniRx;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class OverheadConveyorNetworkManager : GraphNetworkManager<OverheadConveyorCC>
 {
     [Inject]
@@ -19,7 +19,7 @@ public class OverheadConveyorNetworkManager : GraphNetworkManager<OverheadConvey
 }
 
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class FourWayLookProcessorOC : FourWayLookProcessor<OverheadConveyorCC>
 {
     [Inject]

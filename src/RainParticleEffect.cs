@@ -2,7 +2,7 @@ using UnityEngine;
 
 using Zenject;
 
-[Bind(Bind.From.PrefabInstance, Bind.As.Single, false, "effects/Rain/RainParticleEffect", null, 255)]
+[Bind(Bind.From.PrefabInstance, Bind.As.Single, false, "effects/Rain/RainParticleEffect", null, Bind.SceneAll)]
 public class RainParticleEffect : MonoBehaviour {
 
     private ParticleSystem rainParticleSystem;

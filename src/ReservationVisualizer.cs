@@ -7,7 +7,7 @@ using Zenject;
 /// <summary>
 /// Helper MonoBehaviour that visualizes tile and item reservation with gizmos.
 /// </summary>
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class ReservationVisualizer : MonoBehaviour
 {
     public bool Tiles;

@@ -14,7 +14,7 @@ public class SceneInstaller : MonoInstaller<SceneInstaller>
         // Set before any binding runs, so code outside injection resolves against this scene's
         // container.
         ExtInjection.activeContainer = Container;
-        GeneralDependencies.GeneralBindings(Container, 1);
+        GeneralDependencies.GeneralBindings(Container, Bind.SceneMain);
         BindSceneCCs();
     }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 2)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneMenu)]
 public class SkirmishSettings
 {
     [Inject] MapModifierRepo mapModifierRepo;

@@ -7,7 +7,7 @@ using Zenject;
 /// <summary>
 /// Helper MonoBehaviour that visualizes tile and item content with gizmos.
 /// </summary>
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class StuffTileVisualizer : MonoBehaviour
 {
     public bool ItemsOnTile;

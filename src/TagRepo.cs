@@ -14,7 +14,7 @@ using UnityEngine;
     /* asImplicit */ true, 
     null,
     /* conventional */ null, 
-    255)]
+    Bind.SceneAll)]
 public class TagRepo
 {
     public ReactiveCollection<GameObject> Items = new ReactiveCollection<GameObject>();

@@ -17,7 +17,7 @@ public class TaskGroupInfo : ComponentInfo
 	public string LocalizedDesc { get { return localization.Value.Get("TaskGroup." + name + ".Desc"); } }
 }
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class TaskGroupRepo
 {
 	public TaskGroupInfo[] taskgroups;

@@ -6,7 +6,7 @@ using Zenject;
 /// <summary>
 /// Single shared registry of every task type, built once at injection.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single, scene: 255)]
+[Bind(Bind.From.New, Bind.As.Single, scene: Bind.SceneAll)]
 public class TaskTypeRepo {
     public List<TaskType> tasks = new List<TaskType>();
 

@@ -22,7 +22,7 @@ public class TrackPoint {
 	public TrackCC trackController;
 }
 
-[Bind(Bind.From.New, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class TrackUtil {
 
 	/// <summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 using ModestTree; using Zenject; using UnityEngine.Events;
 using UniRx;
 
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class TrackLayer : ModalPanel
 {
   public GameObject container;

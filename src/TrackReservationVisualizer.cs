@@ -8,7 +8,7 @@ using Zenject;
 /// Helper MonoBehaviour that visualizes which tracks are claimed by a train Task
 /// by drawing a cube over them.
 /// </summary>
-[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.NewComponentOnNewGameObject, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class TrackReservationVisualizer : MonoBehaviour
 {
     [Inject] ReactiveCollection<TrackCC> tracks;

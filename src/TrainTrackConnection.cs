@@ -5,7 +5,7 @@ using UnityEngine;
 using Zenject;
 using System.Runtime.CompilerServices;
 
-[Bind(Bind.From.New, Bind.As.Transient, true, null, null, 255)]
+[Bind(Bind.From.New, Bind.As.Transient, true, null, null, Bind.SceneAll)]
 [System.Serializable]
 public class TrainTrackConnection
 {

@@ -7,7 +7,7 @@ using Zenject;
 /// parent.
 /// </summary>
 [CreateAssetMenu(menuName = "Collections/UIRepo")]
-[Bind(Bind.From.PrefabInstance, Bind.As.Single, true, "ui/Repo/UIRepo", null, 255)]
+[Bind(Bind.From.PrefabInstance, Bind.As.Single, true, "ui/Repo/UIRepo", null, Bind.SceneAll)]
 public class UIRepo : ScriptableObject
 {
     public GUIStyle StyleDamagePopup;

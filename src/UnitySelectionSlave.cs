@@ -1,7 +1,7 @@
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.New, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class UnitySelectionSlave {
 
     [Inject]

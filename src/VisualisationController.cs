@@ -2,7 +2,7 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.PrefabInstance, Bind.As.Single, true,"ui/BuildableOverlay", null, 1)]
+[Bind(Bind.From.PrefabInstance, Bind.As.Single, true,"ui/BuildableOverlay", null, Bind.SceneMain)]
 public class BuildableOverlay : AbstractOverlay
 {
     public Color Buildable = new Color(0, 0, 0, 0);

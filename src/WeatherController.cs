@@ -3,7 +3,7 @@ using UnityEngine;
 using Zenject;
 using Signal;
 
-[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, 255)]
+[Bind(Bind.From.ComponentInHierarchy, Bind.As.Single, true, null, null, Bind.SceneAll)]
 public class WeatherController : MonoBehaviour
 {
     [Range(0f, 1f)]

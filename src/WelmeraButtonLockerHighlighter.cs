@@ -5,7 +5,7 @@ using System.Linq;
 /// <summary>
 /// Looks up buttons by their Identifier across every loaded WelmeraButton.
 /// </summary>
-[Bind(Bind.From.New, Bind.As.Single, scene: (short)255)]
+[Bind(Bind.From.New, Bind.As.Single, scene: Bind.SceneAll)]
 public class WelmeraButtonLockerHighlighter
 	{
 	public void SetButtonEnabled(string id, bool enabled)

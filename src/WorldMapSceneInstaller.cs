@@ -11,8 +11,8 @@ public class WorldMapSceneInstaller : MonoInstaller<SceneInstaller>
     public override void InstallBindings()
     {
         ExtInjection.activeContainer = Container;
-        // The number selects this scene's set of shared bindings; SceneInstaller passes 1.
-        GeneralDependencies.GeneralBindings(Container, 4);
+        // The mask selects this scene's set of shared bindings; SceneInstaller passes Bind.SceneMain.
+        GeneralDependencies.GeneralBindings(Container, Bind.SceneWorldMap);
         BindSceneCCs();
     }
 

@@ -6,7 +6,7 @@ using Zenject;
 /// <summary>
 /// A colors overlay that shows claim zones as seperate colors
 /// </summary>
-[Bind(Bind.From.PrefabInstance, Bind.As.Single, false, "ui/ZoneColorOverlay", null, 1)]
+[Bind(Bind.From.PrefabInstance, Bind.As.Single, false, "ui/ZoneColorOverlay", null, Bind.SceneMain)]
 public class ZoneColorOverlay : AbstractOverlay
 {   
     /// <summary>

@@ -2,7 +2,7 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-[Bind(Bind.From.New, Bind.As.Single, false, null, null, 1)]
+[Bind(Bind.From.New, Bind.As.Single, false, null, null, Bind.SceneMain)]
 public class ZoneColorWatchdog
 {
     /// <summary>
