@@ -25,7 +25,7 @@ public abstract class AbstractIPC : MonoBehaviour
 	/// </summary>
 	public void AddFollowButton (GameObject gameObject)
 		{
-		GameObject g = (GameObject)Instantiate(Resources.Load<GameObject>("ui/CloseButton"), gameObject.transform);
+		GameObject g = Instantiate(Resources.Load<GameObject>("ui/CloseButton"), gameObject.transform);
 		g.GetComponentInChildren<UnityEngine.UI.RawImage>().texture = Resources.Load<Texture2D>("icons/Target");
 		g.GetComponent<WelmeraButton>().onClicked.AddListener(() => Follow());
 		}

@@ -133,7 +133,7 @@ public class ActorWorkSystem : ISerializationCallbackReceiver
     {
         if (equippedToolOrWeapon != null)
         {
-            ((Tile)tileManager.NearestFreeSolidUnreservedTile(actor.gameObject, 30)).ProcessDrop(equippedToolOrWeapon.gameObject, null);
+            tileManager.NearestFreeSolidUnreservedTile(actor.gameObject, 30).ProcessDrop(equippedToolOrWeapon.gameObject, null);
             equippedToolOrWeapon.owner = null;
         }
     }

@@ -120,7 +120,7 @@ public class AnimationController : WorldObjectController<ModelInfo> {
 
     private void AnimateTool(int aframe) {
         if (aws == null || aws.equippedToolOrWeapon == null) return;
-        var go = ((Component)aws.equippedToolOrWeapon).gameObject;
+        var go = aws.equippedToolOrWeapon.gameObject;
         if (go == null) return;
         // Frames 0 to 3 hold the tool upright and bob it by one twelfth of a unit on odd frames; 4
         // and 5 are swing poses; later frames hide it.

@@ -149,7 +149,7 @@ public class ClickProcessor {
                     sp is StockpileZoneCC
                 ) {
                     // A selected stockpile becomes an input of the hovered workshop.
-                    hoverobject.GetComponent<ManualWorkshopCC>().inputStockpiles.Toggle((StockpileZoneCC)(object)sp);
+                    hoverobject.GetComponent<ManualWorkshopCC>().inputStockpiles.Toggle((StockpileZoneCC)sp);
                     arrowUpdateRequest.Fire();
                     return true;
                 }

@@ -84,7 +84,7 @@ public class EnemyIPC : AbstractIPC
 			{
 			// Unarmed melee attack plus the Combat task-group level, rounded; for example 3 + 2
 			// shows "Damage: 5".
-			int damage = Mathf.RoundToInt((float)(selectedActor.type.UnarmedMeleeAttack + selectedActor.workSystem.GetTaskGroupLevel(taskGroupRepo.Get("Combat"))));
+			int damage = Mathf.RoundToInt(selectedActor.type.UnarmedMeleeAttack + selectedActor.workSystem.GetTaskGroupLevel(taskGroupRepo.Get("Combat")));
 			return "Damage: " + damage ;
 			}
 		else

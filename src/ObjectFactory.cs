@@ -241,7 +241,7 @@ public class ObjectFactory
             // signal when the tag goes.
             if (type.IsObstacle)
             {
-                var tag = go.AddComponent<NavMeshSourceTag>();
+                go.AddComponent<NavMeshSourceTag>();
                 invalidateNavmesh.Fire();
             }
         }

@@ -83,7 +83,7 @@ public class SerializableWorldObject
 
 		// A null faction registers with no faction, while the factory call above always converts
 		// the string.
-		metaRepository.Register(go, objectTypeRepo.Get(type), faction != null ? faction.ToFaction() : (Faction?)null);
+		metaRepository.Register(go, objectTypeRepo.Get(type), faction != null ? faction.ToFaction() : null);
 
 		go.Meta().givenname = givenname;
 		go.Meta().prefabNum = prefabNum;

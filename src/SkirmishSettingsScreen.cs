@@ -50,8 +50,8 @@ public class SkirmishSettingsScreen : ModalPanel {
 
     void AddControlButtons() {
         uiRepo.ButtonLabelIcon(PanelControls).UIIcon("Check").UIText("Start").UIAction(StartMap);
-        uiRepo.ButtonLabelIcon(PanelControls).UIIcon((Texture)Resources.Load<Texture2D>("icons/Close")).UIText("Cancel").UIAction(ModalPanel.DeactivateAll);
-        uiRepo.ButtonLabelIcon(PanelControls).UIIcon((Texture)Resources.Load<Texture2D>("icons/Logistics")).UIText("Randomize").UIAction(Randomize);
+        uiRepo.ButtonLabelIcon(PanelControls).UIIcon(Resources.Load<Texture2D>("icons/Close")).UIText("Cancel").UIAction(ModalPanel.DeactivateAll);
+        uiRepo.ButtonLabelIcon(PanelControls).UIIcon(Resources.Load<Texture2D>("icons/Logistics")).UIText("Randomize").UIAction(Randomize);
     }
 
     void AddButtonForScenario(ScenarioInfoCollection sic)

@@ -27,7 +27,7 @@ public abstract class TileFactory
     {
         // The tile is stored in the grid before any model is spawned, so later lookups by position
         // find it.
-        tileManager.tiles[(int)t.x].col[(int)t.y] = t;
+        tileManager.tiles[t.x].col[t.y] = t;
         if (!type.modelInfo.DoNotSpawn)
         {
             // Tiles without a fixed rotation get a random rotation of 0, 90 or 180 degrees.
@@ -39,7 +39,7 @@ public abstract class TileFactory
         // top.
         if (spawnSoil && soilSpawn != null && soilSpawn != string.Empty)
         {
-            objectFactory.Create(objectTypeRepo.Get(soilSpawn), (float)t.x, (float)t.y, null, t.type.ChildHeight, 0.0f, -1, null, true);
+            objectFactory.Create(objectTypeRepo.Get(soilSpawn), t.x, t.y, null, t.type.ChildHeight, 0.0f, -1, null, true);
         }
         return t;
     }

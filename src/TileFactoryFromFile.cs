@@ -21,7 +21,7 @@ public class TileFactoryFromFile : TileFactory
         // tileManager.tiles empty.
         if (tiles.Length != mapSize * mapSize)
         {
-            throw new Exception(string.Format("Invalid tile length {0} with map size {1}.", (object)tiles.Length, (object)mapSize));
+            throw new Exception(string.Format("Invalid tile length {0} with map size {1}.", tiles.Length, mapSize));
         }
         for (int x = 0; x < mapSize; x++)
         {
@@ -43,7 +43,7 @@ public class TileFactoryFromFile : TileFactory
             // frames keep rendering during the load.
             if (x % 8 == 0)
             {
-                loadingPhaseChanged.Fire(localization.Get("LoadingPhase.GeneratingTiles", Mathf.Round(100.0f * (float)x / (float)mapSize)));
+                loadingPhaseChanged.Fire(localization.Get("LoadingPhase.GeneratingTiles", Mathf.Round(100.0f * x / (float)mapSize)));
             }
 
             if (x % 2 == 0)

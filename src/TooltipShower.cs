@@ -131,8 +131,7 @@ public class TooltipShower : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
         popup.transform.SetParent(canvas.transform, false);
 
         //Position of popup
-        Vector2 popupposition = new Vector2();
-        popupposition = new Vector2(
+        Vector2 popupposition = new Vector2(
             Input.mousePosition.x / canvas.scaleFactor,
             Input.mousePosition.y / canvas.scaleFactor);
 

@@ -92,7 +92,7 @@ namespace Actions {
         /// calculation still gets a position.
         /// </summary>
         static Vector3 pointNear(Vector3 v, float maxDist = 5f){
-            var hitResult = new NavMeshHit();
+            NavMeshHit hitResult;
             var result = NavMesh.SamplePosition(v, out hitResult, maxDist, 1);
             if(!result){
                 Debug.LogWarning("Object not near nav mesh: " + v + " (dist=" + maxDist + ")");
