@@ -1,4 +1,3 @@
-using BundleCycleAStarPlusPlus.GoblinAI;
 using System.Linq;
 using UniRx;
 using UnityEngine;

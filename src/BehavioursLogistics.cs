@@ -1,4 +1,3 @@
-using BundleCycleAStarPlusPlus.GoblinAI;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
