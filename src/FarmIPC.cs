@@ -95,7 +95,7 @@ public class FarmIPC : AbstractIPC
 		uiRepo.ButtonLabelIcon(gameObject)
 					.UIText(everySecond, () => localization.Get(FarmStatus())).UITooltip(() => new TooltipInfo(FarmStatus()))
 					.UIColorText(everySecond, FarmStatusColor)
-					.UIColorImage(everySecond, () => new Color(0, 0, 0, 0) );
+					.UIColorImage(everySecond, () => Transparent );
 
 		uiRepo.HR(gameObject);
 

@@ -58,7 +58,7 @@ public class WorkshopIPC : AbstractIPC {
 		var status = uiRepo.ButtonLabelIcon(gameObject);
 		// The icon background is kept fully transparent, and only the text colour reports the
 		// status.
-		ExtGameObjectUI.UIColorText(ExtGameObjectUI.UITooltip(ExtGameObjectUI.UIText(ExtGameObjectUI.UIIcon(ExtGameObjectUI.UIColorImage(status, everyHalfSecond,()=>new Color(0,0,0,0)), "Empty"), everyHalfSecond, ()=>localization.Get(WorkshopStatus())), ()=>new TooltipInfo(WorkshopStatus())),everyHalfSecond,WorkshopStatusColor);
+		ExtGameObjectUI.UIColorText(ExtGameObjectUI.UITooltip(ExtGameObjectUI.UIText(ExtGameObjectUI.UIIcon(ExtGameObjectUI.UIColorImage(status, everyHalfSecond,()=>Transparent), "Empty"), everyHalfSecond, ()=>localization.Get(WorkshopStatus())), ()=>new TooltipInfo(WorkshopStatus())),everyHalfSecond,WorkshopStatusColor);
 		
 		uiRepo.HR(gameObject);
 		CreateUIAssignJob();
