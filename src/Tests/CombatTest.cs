@@ -136,13 +136,12 @@ namespace Tests
 		{
 			yield return CreateBonfire();
 			yield return SetupSettlerAndNavmesh();
-			ActorCC Slimebert = CreateSlime();
+			CreateSlime();
 			var Slime = objectTypeRepo.Get("Slime");
 
 			yield return SerializeAndDeserialize();
 			RunGeneralConsistencyTests();
 
-			Slimebert = actorCollection.First(a=>a.GetObjectType()==Slime);
 			Assert.That(Faction.Enemy.All.Count()==1);
 			Assert.That(Faction.Enemy.All.Contains(Slimebert));
 
@@ -163,7 +162,6 @@ namespace Tests
 			yield return SerializeAndDeserialize();
 			RunGeneralConsistencyTests();
 
-			Slimebert = actorCollection.First(a=>a.GetObjectType()==Slime);
 			Assert.That(LefAction<Actions.Attack>()!=null);
 			Assert.That(LefAction<Actions.Attack>().enemy==Slimebert.GetComponent<HitpointCC>());
 
@@ -172,7 +170,6 @@ namespace Tests
 			yield return SerializeAndDeserialize();
 			RunGeneralConsistencyTests();
 
-			Slimebert = actorCollection.First(a=>a.GetObjectType()==Slime);
 			Assert.That(Slimebert.GetComponent<HitpointCC>().hitpoints<Slime.CI<HitpointInfo>().MaxHitpoints);
 			Assert.That(Slimebert.GetComponent<HitpointCC>().HealthPercentage<1f);
 		}
