@@ -28,10 +28,6 @@ namespace Tests
         [Inject] ReactiveCollection<MiningJobCC> miningjobs;
         [Inject] ZoneManager zoneManager;
 
-        /// <summary>
-        /// Builds a bonfire from two logs and one mined rock, checking the job and its reservations
-        /// after each save and load.
-        /// </summary>
         [UnityTest] public IEnumerator ConstructWithoutFreeTiles()
         {
             yield return CreateBonfire();
@@ -52,6 +48,10 @@ namespace Tests
             Assert.IsNull(behavioursProduction.Construct(Lef));
         }
 
+        /// <summary>
+        /// Builds a bonfire from two logs and one mined rock, checking the job and its reservations
+        /// after each save and load.
+        /// </summary>
         [UnityTest] public IEnumerator ConstructABonfireSeri()
         {
             yield return CreateBonfire();
