@@ -10,8 +10,6 @@ public class VisibilityUpdater : WorldObjectController<VisibilityUpdaterInfo>
   [Inject] readonly Signal.EverySecondSecond everySecondSecond;
   [Inject] readonly Signal.ForceVisibilityUpdate forceUpdate;  
   
-  bool visible;
-
   /// <summary>
   /// Signals may be null when injection never ran, so they are checked before unlistening.
   /// </summary>
@@ -37,7 +35,7 @@ public class VisibilityUpdater : WorldObjectController<VisibilityUpdaterInfo>
     
     // Renderers change only when visibility flips, so repeated checks do not restart particles.
     // The renderer's own state is the start, as a drop on a hidden tile may already have hidden it.
-    visible = GetComponent<MeshRenderer>().enabled;
+    var visible = GetComponent<MeshRenderer>().enabled;
     if (visible != newvis) {
       visible = newvis;
       if (visible) {
