@@ -183,9 +183,9 @@ public class OverheadConveyorCartJob : ISerializationCallbackReceiver
 
     void OnDelayedDeserialize()
     {
-        // The reservation is restored on load, and names are looked up again in GoDict once
-        // objects have been recreated.
-        if (item != null)
+        // The reservation is restored on load until the item is dropped, and names are looked up
+        // again in GoDict once objects have been recreated.
+        if (item != null && state < State.LIFT_BACK)
             this.Reserve(item);
         pathToPickup = _pathToPickup.Select<string, GraphNode<OverheadConveyorCC>>(e => MetaRepository.GoDict.SafeGetByKey(e).GetComponent<OverheadConveyorCC>()).ToList();
         pathToTarget = _pathToTarget.Select<string, GraphNode<OverheadConveyorCC>>(e => MetaRepository.GoDict.SafeGetByKey(e).GetComponent<OverheadConveyorCC>()).ToList();

@@ -256,6 +256,25 @@ namespace Tests
 		}
 
 		[UnityTest]
+		public IEnumerator ReloadAfterDropLeavesItemFree() {
+			var s1 = objectFactory.Create("OverheadConveyorStation", 5, 2).GetComponent<OverheadConveyorCC>();
+			objectFactory.Create("OverheadConveyorPath", 5, 3);
+			var s2 = objectFactory.Create("OverheadConveyorStation", 5, 4).GetComponent<OverheadConveyorCC>();
+			s1.linkedStations.Add(s2);
+			yield return null;
+			yield return null;
+			yield return null;
+			yield return null;
+			yield return null;
+			objectFactory.Create("Log", 5, 2);
+			// Saved after the drop, while the hook is lifted back.
+			yield return new WaitUntilWithTimeout(()=>carts[0].job?.state == OverheadConveyorCartJob.State.LIFT_BACK, "Drop", 20f);
+			yield return SerializeAndDeserialize();
+			yield return new WaitUntilWithTimeout(()=>carts[0].job==null, "Finish", 10f);
+			Assert.IsEqual(Logbert.Available(), true);
+		}
+
+		[UnityTest]
 		public IEnumerator JobIsCreatedSeri() {
 
 			var s1 = objectFactory.Create("OverheadConveyorStation", 5, 2).GetComponent<OverheadConveyorCC>();
