@@ -14,9 +14,9 @@ public class SpawnerIPC : AbstractIPC {
 	public override void UpdateUI(){
 		if(selectedSpawner == null) return;
 
-		AddFollowButton(gameObject);
-
 		ExtGameObject.ClearChildren(gameObject);
+
+		AddFollowButton(gameObject);
 
 		selectedSpawner.gameObject.GetComponent<HitpointCC>();
 	}

@@ -14,8 +14,8 @@ public class TowerIPC : AbstractIPC {
 
 		if(selectedTower == null) return;
 
-		AddFollowButton(gameObject);
 		ExtGameObject.ClearChildren(gameObject);
+		AddFollowButton(gameObject);
 	}
 	
 }

@@ -41,5 +41,23 @@ namespace Tests
             RunGeneralConsistencyTests();
             yield break;
         }
+
+        [UnityTest]
+        public IEnumerator TowerAndSpawnerPanelsKeepFollowButton()
+        {
+            // The selections sit on inactive objects, so they never update; neither panel has
+            // other widgets, so the follow button is its only child.
+            var selected = new GameObject("Selected");
+            selected.SetActive(false);
+            var tower = Container.InstantiateComponent<TowerIPC>(new GameObject("TowerIPC"));
+            tower.Initialize(selected.AddComponent<TowerCC>());
+            tower.UpdateUI();
+            var spawner = Container.InstantiateComponent<SpawnerIPC>(new GameObject("SpawnerIPC"));
+            spawner.Initialize(selected.AddComponent<EnemySpawnerCC>());
+            spawner.UpdateUI();
+            yield return null;
+            Assert.IsEqual(tower.transform.childCount, 1);
+            Assert.IsEqual(spawner.transform.childCount, 1);
+        }
     }
 }
